@@ -1,0 +1,55 @@
+using UnityEngine;
+
+public class CloseBut : MonoBehaviour {
+
+	public GameObject panelObj;
+	private GameObject whooshSound;
+	private GameObject clickSound;
+	private AudioController audioCont;
+	private GameObject go;
+
+	// Use this for initialization
+	public void Start () {
+		audioCont = GameObject.FindGameObjectWithTag("AudioController").GetComponent<AudioController>();
+		clickSound = audioCont.GetAudio(0);
+		whooshSound = audioCont.GetAudio(1);
+	}
+
+	public void closePanel () {
+		playSound ("click");
+		playSound ("whoosh");
+		panelObj.GetComponent<Animator>().SetTrigger("closePanel");
+	}
+
+	public void getPanel(GameObject go2){
+		this.go = go2;
+		Invoke("closePanel2", 0.7f);
+	}
+
+	private void closePanel2 (){
+		go.SetActive(false);
+	}
+
+	public void disablePanel () {
+		playSound ("click");
+		playSound ("whoosh");
+		panelObj.SetActive (false);
+	}
+
+	public void playSound(string val){
+		if(PlayerPrefs.GetFloat("SFXValue") == 0){return;}
+		GameObject go = null;
+		switch(val){
+			case "click":
+				go = clickSound;
+				break;
+			case "whoosh":
+				go = whooshSound;
+				break;
+		}
+		GameObject goTemp = Instantiate(go) as GameObject;
+		goTemp.GetComponent<AudioSource>().volume = PlayerPrefs.GetFloat("SFXValue");
+		Destroy(goTemp,2);
+	}
+
+}
