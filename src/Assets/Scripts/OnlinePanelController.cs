@@ -553,7 +553,7 @@ public class OnlinePanelController : MonoBehaviour {
     }
     public void norveVel_RankFunc() {
         playSound("click");
-        gVal.getNorveVelRank(4,UserID);
+        gVal.getBestFMRank(4,UserID);
     }
     public void keyWordHolder(string val) {
 

@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J1 (the store check) and J34 (Turkish).
+public class StartTests : GameTest
+{
+    [Fact]
+    public void StartRefusesAGameNotInstalledFromTheStore()
+    {
+        UnityPlayer.RegisterScene(0, () =>
+        {
+            GameObject audio = new GameObject("AudioController");
+            audio.tag = "AudioController";
+            Fill(audio.AddComponent<AudioController>()).AudioPackage = new GameObject[] { Blank("click"), Blank("whoosh") };
+            Fill(new GameObject("LoginController").AddComponent<LoginController>());
+        });
+        UnityPlayer.LoadScene(0);
+        UnityPlayer.Frame();
+
+        Assert.Contains("Store'dan yüklenmemiş uygulamalara izin verilmemektedir!", UnityPlayer.Log);
+        Assert.True(UnityPlayer.QuitRequested);
+    }
+
+    [Fact]
+    public void MatchRequestShowsItsTextsInTurkish()
+    {
+        Localization.lang = SystemLanguage.Turkish;
+        MatchRequest request = new GameObject("MatchRequest").AddComponent<MatchRequest>();
+        Text text = new GameObject("text").AddComponent<Text>();
+        text.text = "league is full!";
+        request.notificationTexts = new Text[] { text };
+        UnityPlayer.Frame();
+
+        Assert.Equal("lig dolu!", text.text);
+        Localization.lang = SystemLanguage.English;
+        Assert.Equal("league is full!", Localization.GetEquivalent("league is full!"));
+    }
+}
