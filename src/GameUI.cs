@@ -402,7 +402,7 @@ public class GameUI : MonoBehaviour
             expPercent = expPercent % 100;
             percentVal = 100;
             expPercentExstra = expPercent;
-            dataObj.SetMaxEnergy(1);
+            if (Application.loadedLevel != 3) dataObj.SetMaxEnergy(1);
         }
         moneyAmount += totalMoney;
         goalText.text = "" + aim;

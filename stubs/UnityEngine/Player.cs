@@ -143,6 +143,9 @@ namespace UnityEngine
         /// <summary>The triggers an Animator was given, in order.</summary>
         public static IReadOnlyList<string> Triggers(Animator animator) => animator.triggers;
 
+        /// <summary>The clips an AudioSource played with PlayOneShot, in order.</summary>
+        public static IReadOnlyList<AudioClip> OneShots(AudioSource source) => source.oneShots;
+
         // ---- world ----
 
         internal static IEnumerable<GameObject> InScene()

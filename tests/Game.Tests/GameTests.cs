@@ -1,0 +1,126 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J6 (offline game), J17 (single-player game), J18 (background time).
+public class GameTests : GameTest
+{
+    GameController game;
+    GameUI ui;
+    TextureController stadium;
+    Animator fan;
+    Collider col1, col2, rim, floor;
+
+    // Scenes 1 and 3 as their files build them: the camera with the game's scripts, the hoop, the ball prefab, a fan.
+    void BuildGame()
+    {
+        GameObject audio = new GameObject("AudioController");
+        audio.tag = "AudioController";
+        audio.AddComponent<AudioController>().AudioPackage = Array.ConvertAll(new int[10], i => Blank("sound"));
+        new GameObject("Ads").AddComponent<AdsController>().tag = "AdsController";
+        new GameObject("CanvasCam").AddComponent<Camera>().tag = "CanvasCam";
+        new GameObject("Trail").tag = "Trail";
+        new GameObject("BallShadow").AddComponent<Animator>().tag = "BallShadow";
+        fan = new GameObject("fan").AddComponent<Animator>();
+        fan.gameObject.AddComponent<Taraftar>().tag = "taraftar";
+        Func<string, Collider> part = n => { GameObject g = new GameObject(n); g.AddComponent<Renderer>(); return g.AddComponent<Collider>(); };
+        col1 = part("col1"); col2 = part("col2"); rim = part("rim"); floor = part("floor");
+        rim.tag = "PotaMesh"; floor.tag = "yer";
+
+        GameObject ball = Blank("Basketball");
+        ball.tag = "Basketball";
+        ball.AddComponent<Rigidbody>().isKinematic = true;
+        ball.AddComponent<SphereCollider>();
+        ball.AddComponent<Renderer>();
+        Fill(ball.AddComponent<BallScript>()).ballTextures = Array.ConvertAll(new int[7], i => (Texture)new Texture2D(1, 1));
+        ball.SetActive(true);
+        UnityPlayer.MakePrefab(ball);
+
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        cam.AddComponent<AudioSource>();
+        game = cam.AddComponent<GameController>();
+        game.spawnPos = Array.ConvertAll(new int[6], i => new Vector3(0, 2, -8));
+        game.camPos = Array.ConvertAll(new int[6], i => new Vector3(0, 2, -12));
+        game.basketballPrefab = ball;
+        game.potaSphere = rim.gameObject;
+        Fill(game);
+        ui = cam.AddComponent<GameUI>();
+        ui.animObjects = new[] { Blank("a"), Blank("b"), Blank("c") };
+        Fill(ui);
+        cam.AddComponent<CameraController>();
+        cam.AddComponent<BackgroundCounter>();
+        stadium = cam.AddComponent<TextureController>();
+        stadium.sceneDesigns = Array.ConvertAll(new int[5], i => Blank("stadium"));
+    }
+
+    // A swipe up of a third of the screen throws the ball; clean, it goes through both triggers; it lands and a new one comes.
+    void Shoot(bool clean)
+    {
+        UnityPlayer.MousePosition = new Vector3(540, 300, 0);
+        UnityPlayer.MouseDown(0);
+        UnityPlayer.Frame();
+        UnityPlayer.MousePosition = new Vector3(540, 915, 0);
+        UnityPlayer.Frame();
+        UnityPlayer.MouseUp(0);
+        UnityPlayer.Frame();
+        GameObject ball = GameObject.FindGameObjectWithTag("Basketball");
+        Assert.True(ball.GetComponent<Rigidbody>().velocity.y > 0);
+        if (!clean)
+            ball.SendMessage("OnCollisionEnter", new Collision(rim));
+        ball.SendMessage("OnTriggerEnter", col1);
+        ball.SendMessage("OnTriggerEnter", col2);
+        ball.SendMessage("OnCollisionEnter", new Collision(floor));
+        UnityPlayer.RunSeconds(0.5f);
+    }
+
+    string[] EndTexts() => new[] { ui.goalText.text, ui.scoreText.text, ui.moneyText.text, ui.bonusText.text, ui.levelText.text };
+
+    [Fact]
+    public void OfflineGameEndsWithTheFixedOfflineData()
+    {
+        UnityPlayer.Reachability = NetworkReachability.NotReachable;
+        LoginController login = null;
+        UnityPlayer.RegisterScene(0, () => login = Fill(new GameObject("LoginController").AddComponent<LoginController>()));
+        UnityPlayer.RegisterScene(3, BuildGame);
+        UnityPlayer.LoadScene(0);
+        UnityPlayer.Frame();
+        login.openOfflineGame();
+        UnityPlayer.Frame();
+        UnityPlayer.RunSeconds(5.3f);
+        Assert.Equal("start", game.counterPanel.transform.GetChild(0).GetComponent<Text>().text);
+
+        Shoot(true);
+        Shoot(true);
+        Shoot(true);
+        Assert.Equal("16", game.scoreText.text);
+        Assert.Contains("Applause", UnityPlayer.Triggers(fan));
+        UnityPlayer.RunSeconds(125);
+
+        Assert.True(ui.offlineEndPanel.activeSelf);
+        Assert.Equal(new[] { "15", "16", "153", "1", "2" }, EndTexts());
+        Assert.Contains("Interstitial shown", UnityPlayer.Log);
+    }
+
+    [Fact]
+    public void TimeInTheBackgroundIsTakenOffTheClock()
+    {
+        UnityPlayer.RegisterScene(3, BuildGame);
+        UnityPlayer.LoadScene(3);
+        UnityPlayer.RunSeconds(7);
+        Assert.Equal("01:28", game.timeText.text);
+
+        UnityPlayer.Focus(false);
+        UnityPlayer.RunSeconds(10);
+        Assert.Equal("01:28", game.timeText.text);
+        // 40 seconds in the background, as the device's clock tells them.
+        BackgroundCounter counter = game.GetComponent<BackgroundCounter>();
+        typeof(BackgroundCounter).GetField("lastMinimize", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(counter, DateTime.Now.AddSeconds(-40));
+        UnityPlayer.Focus(true);
+        UnityPlayer.Frame();
+        Assert.Equal("00:48", game.timeText.text);
+    }
+}
