@@ -42,7 +42,7 @@ public abstract class GameTest : IDisposable
     }
 
     // The test as another player's game: posts the fields (name, value, name, value…) to URL n.
-    protected static string Post(int url, params object[] fields)
+    internal static string Post(int url, params object[] fields)
     {
         List<KeyValuePair<string, string>> form = new List<KeyValuePair<string, string>>();
         for (int i = 0; i < fields.Length; i += 2)
@@ -52,7 +52,7 @@ public abstract class GameTest : IDisposable
 
     // A blank placeholder, inactive as most panels and texts are until the game shows them; two children for the
     // scripts that read transform.GetChild(0 or 1).
-    protected static GameObject Blank(string name, bool withChildren = true)
+    internal static GameObject Blank(string name, bool withChildren = true)
     {
         GameObject g = new GameObject(name);
         g.AddComponent<Image>();
@@ -69,7 +69,7 @@ public abstract class GameTest : IDisposable
 
     // Fills a behaviour's unset public fields with blank placeholders (null arrays become empty), so that a test
     // builds by hand only what its job reads back; the game's own behaviours are left for the test to wire.
-    protected static T Fill<T>(T behaviour) where T : MonoBehaviour
+    internal static T Fill<T>(T behaviour) where T : MonoBehaviour
     {
         foreach (FieldInfo f in behaviour.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
