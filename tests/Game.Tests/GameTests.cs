@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -47,6 +48,7 @@ public class GameTests : GameTest
         game.camPos = Array.ConvertAll(new int[6], i => new Vector3(0, 2, -12));
         game.basketballPrefab = ball;
         game.potaSphere = rim.gameObject;
+        game.potaNet = new GameObject("net").AddComponent<Cloth>().gameObject;
         Fill(game);
         ui = cam.AddComponent<GameUI>();
         ui.animObjects = new[] { Blank("a"), Blank("b"), Blank("c") };
@@ -57,7 +59,8 @@ public class GameTests : GameTest
         stadium.sceneDesigns = Array.ConvertAll(new int[5], i => Blank("stadium"));
     }
 
-    // A swipe up of a third of the screen throws the ball; clean, it goes through both triggers; it lands and a new one comes.
+    // A swipe up of a third of the screen throws the ball; it goes through both triggers (off the rim first unless clean),
+    // lands, and a new one comes.
     void Shoot(bool clean)
     {
         UnityPlayer.MousePosition = new Vector3(540, 300, 0);
@@ -77,7 +80,53 @@ public class GameTests : GameTest
         UnityPlayer.RunSeconds(0.5f);
     }
 
-    string[] EndTexts() => new[] { ui.goalText.text, ui.scoreText.text, ui.moneyText.text, ui.bonusText.text, ui.levelText.text };
+    string[] EndTexts() => new[] { ui.goalText.text, ui.scoreText.text, ui.moneyText.text, ui.bonusText.text, ui.levelText.text,
+        ui.expBar.transform.localScale.x.ToString("0.0", CultureInfo.InvariantCulture) };
+
+    [Fact]
+    public void SinglePlayerGamesOfTheThreeModesAreSaved()
+    {
+        StartServer();
+        MainMenuScene scene = null;
+        UnityPlayer.RegisterScene(0, () => scene = new MainMenuScene().Build());
+        UnityPlayer.RegisterScene(1, BuildGame);
+        UnityPlayer.LoadScene(0);
+        UnityPlayer.Frame();
+        scene.LogIn("shooter");
+        scene.menu.startButton("0:5000:1000:1");
+        Assert.True(scene.menu.goldShopPanel.activeSelf);
+
+        // mode:entry:top:energy, the stadium of that top price, and the end panel's goal, score, money, bonus, level, exp bar.
+        string[] modes = { "0:50:50:1", "1:350:350:1", "2:500:500:1" };
+        int[] designs = { 2, 1, 4 };
+        string[][] ends = { new[] { "15", "28", "63", "13", "1", "0.5" }, new[] { "3", "4", "357", "1", "5", "0.0" }, new[] { "5", "5", "500", "0", "6", "0.0" } };
+        for (int m = 0; m < 3; m++)
+        {
+            scene.menu.startButton(modes[m]);
+            UnityPlayer.RunSeconds(1.5f);
+            Assert.True(stadium.sceneDesigns[designs[m]].activeSelf);
+            UnityPlayer.RunSeconds(5.3f);
+            for (int i = 0; i < 5; i++)
+                Shoot(true);
+            UnityPlayer.RunSeconds(140);
+            Assert.True(ui.offlineEndPanel.activeSelf);
+            Assert.Equal(ends[m], EndTexts());
+            if (m == 0)
+            {
+                ui.RestartGame();
+                UnityPlayer.RunSeconds(5.5f);
+                Assert.False(ui.offlineEndPanel.activeSelf);
+                Assert.NotNull(GameObject.FindGameObjectWithTag("Basketball"));
+            }
+            UnityPlayer.KeyDown(KeyCode.Escape);
+            UnityPlayer.Frame();
+            UnityPlayer.KeyUp(KeyCode.Escape);
+            UnityPlayer.RunSeconds(0.5f);
+        }
+
+        Assert.Equal(new[] { "1020", "6", "2/7" }, new[] { scene.menu.moneyText.text, scene.menu.levelText.text, scene.menu.energyText.text });
+        Assert.Equal(3, UnityPlayer.Log.FindAll(l => l == "Interstitial shown").Count);
+    }
 
     [Fact]
     public void OfflineGameEndsWithTheFixedOfflineData()
@@ -93,15 +142,17 @@ public class GameTests : GameTest
         UnityPlayer.RunSeconds(5.3f);
         Assert.Equal("start", game.counterPanel.transform.GetChild(0).GetComponent<Text>().text);
 
+        Shoot(true);   // a perfect shot: 4; the next ball is on fire
+        Shoot(false);  // off the rim, on fire: 3
+        Assert.Equal("7", game.scoreText.text);
         Shoot(true);
         Shoot(true);
-        Shoot(true);
-        Assert.Equal("16", game.scoreText.text);
+        Assert.Equal("19", game.scoreText.text);
         Assert.Contains("Applause", UnityPlayer.Triggers(fan));
         UnityPlayer.RunSeconds(125);
 
         Assert.True(ui.offlineEndPanel.activeSelf);
-        Assert.Equal(new[] { "15", "16", "153", "1", "2" }, EndTexts());
+        Assert.Equal(new[] { "15", "19", "162", "4", "2", "0.7" }, EndTexts());
         Assert.Contains("Interstitial shown", UnityPlayer.Log);
     }
 
