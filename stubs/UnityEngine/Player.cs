@@ -41,10 +41,10 @@ namespace UnityEngine
 
         // ---- host API ----
 
-        /// <summary>An empty world: every object (kept ones and prefabs too), prefs, time, input, scenes, coroutines gone.</summary>
+        /// <summary>An empty world: every object destroyed (kept ones and prefabs too, with OnDestroy), prefs, time, input, scenes, coroutines gone.</summary>
         public static void Reset()
         {
-            foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
+            foreach (var g in objects.ToArray()) if (!g.destroyed && g.transform.parent is null) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             scenes.Clear(); prefs.Clear(); keysDown.Clear(); keysUp.Clear(); keysHeld.Clear(); Log.Clear();
             time = 0; frameCount = 0; loadedLevel = 0; pendingLoad = null; inFrame = deferAwake = false;
