@@ -176,6 +176,7 @@ public class LeagueController : MonoBehaviour
 		leagueExistPanel.SetActive(true);
 		string[] innerArrays = data.Split('/');
 		leagueID = innerArrays[0];
+		dataObj.SetLeagueData(leagueID);
 		leagueName = innerArrays[1];
 		leagueEmblemID = int.Parse(innerArrays[2]);
 		leaguePlayerLevel = int.Parse(innerArrays[3]);
