@@ -123,6 +123,7 @@ public class MainMenuScene
     // device does; returns the AllData that the login made, with the main menu's data loaded.
     public AllData LogIn(string username, string password = "secret1")
     {
+        UnityPlayer.Frame();
         GameTest.Post(3, "Selecter", 1, "Username", username, "Password", Rijndael.Encrypt(password));
         PlayerPrefs.SetString("Username", username);
         login.Login_UsernameHandler(username);
