@@ -220,6 +220,7 @@ public class FBScript : MonoBehaviour
 			changeSettings.SetActive(false);
 		StartCoroutine(WaitForImage(setData.text.Trim(),0));
 		}
+		else lController.checkLogin(setData.text.Trim(), 1);
 	}
 	
 		IEnumerator downloadImg(string filename, int val) {
