@@ -27,6 +27,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
     #region IAP Operations
     void Start()
     {
+        Instance = this;
         InitializePurchasing();
     }
 
