@@ -976,6 +976,7 @@ public class MainMenuController : MonoBehaviour
 
     public void SetEnergyBoughtStatus(int _amount, int _price)
     {
+        setMoneyAmount(-_price, 0);
         SetEnergyAmount(_amount, 1,0);
     }
 
