@@ -41,9 +41,11 @@ namespace UnityEngine
 
         // ---- host API ----
 
-        /// <summary>An empty world: every object (kept ones and prefabs too), prefs, time, input, scenes, coroutines gone.</summary>
+        /// <summary>An empty world: every object (kept ones and prefabs too), prefs, time, input, scenes, coroutines gone;
+        /// behaviours get OnDestroy as when the player quits.</summary>
         public static void Reset()
         {
+            foreach (var b in behaviours.ToArray()) if (b.awoken && !b.destroyed) Message(b, "OnDestroy", null, false);
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             scenes.Clear(); prefs.Clear(); keysDown.Clear(); keysUp.Clear(); keysHeld.Clear(); Log.Clear();
@@ -142,6 +144,9 @@ namespace UnityEngine
 
         /// <summary>The triggers an Animator was given, in order.</summary>
         public static IReadOnlyList<string> Triggers(Animator animator) => animator.triggers;
+
+        /// <summary>The torques a Rigidbody2D was given, in order.</summary>
+        public static IReadOnlyList<float> Torques(Rigidbody2D body) => body.torques;
 
         // ---- world ----
 
