@@ -143,6 +143,9 @@ namespace UnityEngine
         /// <summary>The triggers an Animator was given, in order.</summary>
         public static IReadOnlyList<string> Triggers(Animator animator) => animator.triggers;
 
+        /// <summary>The torques a Rigidbody2D was given, in order.</summary>
+        public static IReadOnlyList<float> Torques(Rigidbody2D body) => body.torques;
+
         // ---- world ----
 
         internal static IEnumerable<GameObject> InScene()
