@@ -760,6 +760,7 @@ public class NotificationController : MonoBehaviour
 		}
 
 		StopRequestListener();
+		lastPanelID = -1;
 		NotificationFunction(0);
 		NewNotIcon.SetActive(false);
 	}
