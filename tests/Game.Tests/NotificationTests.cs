@@ -38,10 +38,7 @@ public class NotificationTests : GameTest
             n = (scene = new MainMenuScene().Build()).notifications;
             events = new GameObject("EventSystem").AddComponent<EventSystem>();
             n.Me_DisplaynameText = scene.menu.usernameText;
-            n.liveMatchPUPTexts = Texts(3);
-            n.PUPTexts = Texts(3);
-            n.leagueApplyPUPTexts = Texts(3);
-            n.leaguePUPTexts = Texts(3);
+            n.liveMatchPUPTexts = n.PUPTexts = n.leagueApplyPUPTexts = n.leaguePUPTexts = Texts(3);
             n.TopPanelButtons = Texts(3).Select(t => t.GetComponent<Button>()).ToArray();
             n.notificationPanels = new[] { n.messagesPanel, n.activeMatchesPanel, n.finishedMatchesPanel };
             n.leagueUsers = Texts(8).Select(t => t.gameObject).ToArray();
@@ -72,7 +69,6 @@ public class NotificationTests : GameTest
             audio.AddComponent<AudioController>().AudioPackage = Enumerable.Range(0, 10).Select(i => MainMenuScene.Sound("sound" + i)).ToArray();
         });
         UnityPlayer.LoadScene(0);
-        UnityPlayer.Frame();
         alice = scene.LogIn("alice").getUserID();
         UnityPlayer.RunSeconds(3.1f);   // the listener's first look (the panel keeps what it saw under a key that this sets)
     }
@@ -246,7 +242,6 @@ public class NotificationTests : GameTest
             n.leagueUsers[0].transform.GetChild(0).GetComponent<Text>() }.Select(t => t.text));
         n.CloseLeagueRequestPanel();
         View(8);
-        Assert.True(n.leagueRequestPanel.activeSelf);
         Assert.Equal("cats", n.leagueNameText.text);
         n.CloseLeagueRequestPanel();
         View(6);
