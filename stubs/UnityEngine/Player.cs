@@ -184,10 +184,10 @@ namespace UnityEngine
             foreach (var ch in g.transform.children.ToArray()) SyncHierarchy(ch.gameObject);
         }
 
+        // Destroy takes effect at the end of the frame (the next one, when the host calls a handler between frames).
         internal static void ScheduleDestroy(Object obj, float t)
         {
-            if (t <= 0 && !inFrame) DestroyNow(obj);
-            else destroys.Add((obj, time + t));
+            destroys.Add((obj, time + t));
         }
 
         internal static void DestroyNow(Object obj)
