@@ -238,6 +238,8 @@ public class AllData : MonoBehaviour
     public void setGameData(int money, string expData)
     {
         moneyAmount = money;
+        expLevel = int.Parse(expData.Split(':')[0]);
+        expPercent = int.Parse(expData.Split(':')[1]);
         StartCoroutine(setGameVal(4, money, expData));
     }
     //setSingleModData

@@ -114,6 +114,7 @@ public class GameTests : GameTest
             if (m == 0)
             {
                 ui.RestartGame();
+                Assert.Equal(new[] { 1, 50 }, GameObject.FindGameObjectWithTag("AllData").GetComponent<AllData>().getGameData()[1..3]);   // the replay goes on from the saved level
                 UnityPlayer.RunSeconds(5.5f);
                 Assert.False(ui.offlineEndPanel.activeSelf);
                 Assert.NotNull(GameObject.FindGameObjectWithTag("Basketball"));

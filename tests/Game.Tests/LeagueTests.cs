@@ -85,10 +85,12 @@ public class LeagueTests : GameTest
     {
         AllData ann = Start("ann");
         string cat = Player("cat");
-        CreateLeague(Player("bob"), "Bulls");
+        string bulls = CreateLeague(Player("bob"), "Bulls");
         league.OpenLeaguePanel();
         Run();
         Assert.True(league.createLeaguePanel.activeSelf);
+        league.ShowSearchedLeague(Blank("Bulls"), bulls);   // another league viewed first: its averages are not carried over
+        Run();
 
         league.Create_LeagueNameHandler("bulls");
         Run();
@@ -108,6 +110,7 @@ public class LeagueTests : GameTest
         league.CreateLeauge();
         Run();
         Assert.True(league.leagueExistPanel.activeSelf);
+        Assert.Equal("1", league.PUPTexts[0].text);
         Assert.True(league.leaderPanelButton.activeSelf);
 
         league.OpenLeaguePanel();

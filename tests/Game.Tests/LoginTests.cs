@@ -188,5 +188,13 @@ public class LoginTests : GameTest
         Assert.True(data == null && lobby == null && menu == null);
         Assert.Null(Data());
         Assert.True(scene.menu != null);
+
+        // a Facebook link (URL 3 S6) answered "logout" leaves one online controller too
+        scene.LogIn("erin");
+        Post(4, "Selecter", 5, "Username", "erin", "Password", Rijndael.Encrypt("secret1"), "Token", "another");
+        FB.SetTestUser("fb7", "Erin", new Texture2D(64, 64));
+        scene.facebook.setLogin(1);
+        UnityPlayer.RunSeconds(0.5f);
+        Assert.Single(GameObject.FindGameObjectsWithTag("OController"));
     }
 }

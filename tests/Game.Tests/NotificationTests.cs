@@ -180,7 +180,13 @@ public class NotificationTests : GameTest
         Assert.Equal("0", Post(1, "Selecter", 12, "Lobby", lobby));
         Tap(n.OpenNotificationPanel);
         Assert.Equal(3, Rows(n.messagesPanel).Length);   // opened again, the panel lists the new entry too
+        View(0);
+        Tap(n.matchPanelDeclineButton.onClick.Invoke);   // the newest entry, answered, is gone from the next list
         Tap(n.CloseNotificationPanel);
+        Post(1, "Selecter", 88, "UserID", carol, "OtherUserID", alice, "EntryPrice", 300);
+        Post(1, "Selecter", 88, "UserID", bob, "OtherUserID", alice, "EntryPrice", 80);
+        UnityPlayer.RunSeconds(3.1f);
+        Assert.Equal("2", n.NewNotText.text);
 
         lobby = Post(1, "Selecter", 11, "UserID", carol, "OtherUserID", alice, "EntryPrice", 80).Split(':')[2];
         UnityPlayer.RunSeconds(3);

@@ -33,6 +33,7 @@ public class StartTests : GameTest
         UnityPlayer.Frame();
 
         Assert.Equal("lig dolu!", text.text);
+        Assert.Equal("oyuncu maç isteğini reddetti", Localization.GetEquivalent("player denied match request!"));   // LeagueController's denied popup
         Localization.lang = SystemLanguage.English;
         Assert.Equal("league is full!", Localization.GetEquivalent("league is full!"));
     }

@@ -320,7 +320,7 @@ public class NotificationController : MonoBehaviour
 		{
 			for (int i = 0; i < getData.Length; i++)
 			{
-				if (tempData[0] == getData[i])
+				if (System.Array.IndexOf(tempData, getData[i]) >= 0)
 				{
 					indexCount = i;
 					break;

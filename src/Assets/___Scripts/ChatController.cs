@@ -92,6 +92,8 @@ public class ChatController : MonoBehaviour {
 	private void checkLogStatus(string val){
 		if(val == "logout"){
 		GameObject dataObj = GameObject.FindGameObjectWithTag("AllData");
+		GameObject oController = GameObject.FindGameObjectWithTag("OController");
+		Destroy(oController);
 		Destroy(dataObj);
 		Debug.Log("You pushed logged out!");
 		SceneManager.LoadScene(0);

@@ -146,6 +146,8 @@ public class FBScript : MonoBehaviour
 	private void checkLogStatus(string val){
 		if(val == "logout"){
 		GameObject dataObj = GameObject.FindGameObjectWithTag("AllData");
+		GameObject oController = GameObject.FindGameObjectWithTag("OController");
+		Destroy(oController);
 		Destroy(dataObj);
 		Debug.Log("You pushed logged out!");
 		Application.LoadLevel(0);

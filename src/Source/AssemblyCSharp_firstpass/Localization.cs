@@ -130,7 +130,7 @@ public static class Localization
         turkishWords.Add("denied league match request", "lig maçı isteğini reddetti");
         turkishWords.Add("denied league request", "lig isteğini reddetti");
         turkishWords.Add("denied match request", "maç isteğini reddetti");
-        turkishWords.Add("player denied match request", "oyuncu maç isteğini reddetti");
+        turkishWords.Add("player denied match request!", "oyuncu maç isteğini reddetti");
         turkishWords.Add("accepted league match request", "lig maçi isteğini kabul etti");
         turkishWords.Add("accepted league request", "lig isteğini kabul etti");
         turkishWords.Add("accepted match request", "maç isteğini kabul etti");

@@ -257,7 +257,7 @@ public class LeagueController : MonoBehaviour
 			for (int i = 0; i < 3; i++)
 			{
 				string[] innerStatArray = statArray[i].Split(':');
-				PUPValuesAverage[i] += int.Parse(innerStatArray[0]);
+				PUPValuesAverage[i] = int.Parse(innerStatArray[0]);
 				_pupTexts[i].text = string.Empty + PUPValuesAverage[i];
 			}
 			leaguePanelPlayersContent.transform.GetChild(8).gameObject.SetActive(true);
