@@ -76,11 +76,11 @@ namespace GameServer
                     if (!m.Finished && (now - m.Start).TotalHours < 12) return "nope!";
                     Finish(s, m);
                     return "done!";
-                case "11":  // the league's matches, newest first
+                case "11":  // the league's matches, newest first, each with that league first
                     int lid = l != null ? l.Id : me != null ? me.LeagueId : 0;
                     List<LeagueMatch> ms = s.Matches.Values.Where(o => o.League1 == lid || o.League2 == lid).OrderByDescending(o => o.Id).ToList();
                     if (ms.Count == 0) return "nope!";
-                    return string.Concat(ms.Select(o => MatchItem(s, o, me, now)));
+                    return string.Concat(ms.Select(o => MatchItem(s, o, me, now, lid)));
                 case "12":  // userID#score of the league's players in a match
                     if (!s.Matches.TryGetValue(f.Int("LeagueMatchID"), out m)) return "";
                     int own = ServerState.Int(f["LeagueID"]);
@@ -274,18 +274,20 @@ namespace GameServer
             if (lose != null) lose.Score = Math.Max(0, lose.Score - 20);
         }
 
-        // id#1 active, 2 finished#now#start#league1#league2#names#emblems#scores#own lobby (lobbyID*userID*entered*userStats*start, or nope)/
-        static string MatchItem(ServerState s, LeagueMatch m, Account me, DateTime now)
+        // id#1 active, 2 finished#now#start#ids#names#emblems#scores (the asking league's first)#own lobby (lobbyID*userID*entered*userStats*start, or nope)/
+        static string MatchItem(ServerState s, LeagueMatch m, Account me, DateTime now, int lid)
         {
             League l1 = s.Lea(m.League1), l2 = s.Lea(m.League2);
+            string[][] sides = {
+                new[] { "" + m.League1, l1 != null ? l1.Name : m.Name1, "" + (l1 != null ? l1.Emblem : m.Emblem1), "" + Total(s, m, m.League1) },
+                new[] { "" + m.League2, l2 != null ? l2.Name : m.Name2, "" + (l2 != null ? l2.Emblem : m.Emblem2), "" + Total(s, m, m.League2) } };
+            if (lid == m.League2) Array.Reverse(sides);
             string own = "nope";
             Lobby lob = me == null || m.Finished ? null : s.Lobbies.Values.FirstOrDefault(o => o.Kind == LobbyKind.League && o.MatchId == m.Id && o.User1 == me.Id);
             if (lob != null)
                 own = lob.Id + "*" + me.Id + "*" + (lob.Entered[1] || lob.Done[1] ? "1" : "0") + "*" + s.UserStats(me) + "*" + ServerState.Date(m.Start);
-            return m.Id + "#" + (m.Finished ? "2" : "1") + "#" + ServerState.Date(now) + "#" + ServerState.Date(m.Start) + "#" + m.League1 + "#" + m.League2
-                + "#" + (l1 != null ? l1.Name : m.Name1) + "#" + (l2 != null ? l2.Name : m.Name2)
-                + "#" + (l1 != null ? l1.Emblem : m.Emblem1) + "#" + (l2 != null ? l2.Emblem : m.Emblem2)
-                + "#" + Total(s, m, m.League1) + "#" + Total(s, m, m.League2) + "#" + own + "/";
+            return m.Id + "#" + (m.Finished ? "2" : "1") + "#" + ServerState.Date(now) + "#" + ServerState.Date(m.Start)
+                + "#" + string.Join("#", Enumerable.Range(0, 4).Select(i => sides[0][i] + "#" + sides[1][i])) + "#" + own + "/";
         }
     }
 }

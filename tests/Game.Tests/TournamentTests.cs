@@ -190,6 +190,8 @@ public class TournamentTests : GameTest
         // bob plays his match as his game does: enters his lobby and ends with 7 points.
         string lobby = Post(8, "Selecter", 11, "LeagueID", lakers, "UserID", ids["bob"], "Token", "bob").Split('#')[12].Split('*')[0];
         Post(1, "Selecter", 10, "Lobby", lobby, "SwitchVal", 1, "Token", "bob");
+        // dave, of the league that accepted, sees his own league first and enters against the asking one (league 2)
+        Assert.Equal(new[] { celtics, lakers, "celtics", "lakers" }, Post(8, "Selecter", 11, "LeagueID", celtics, "UserID", ids["dave"], "Token", "dave").Split('#')[4..8]);
         Post(0, "Selecter", 2, "UserID", ids["bob"], "Score", 7, "PerfectShot", 0, "FireShot", 0, "Token", "bob");
         league.LeagueMatches();
         UnityPlayer.RunSeconds(0.2f);
