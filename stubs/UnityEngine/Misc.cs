@@ -38,7 +38,6 @@ namespace UnityEngine
     {
         static void Write(string line) { UnityPlayer.Log.Add(line); Console.WriteLine(line); }
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) => Write("Error: " + message);
         public static void LogException(Exception exception) => Write("Exception: " + exception);
     }
@@ -54,7 +53,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) => UnityPlayer.prefs[key] = value;
         public static bool HasKey(string key) => UnityPlayer.prefs.ContainsKey(key);
         public static void DeleteKey(string key) => UnityPlayer.prefs.Remove(key);
-        public static void DeleteAll() => UnityPlayer.prefs.Clear();
         public static void Save() { }
     }
 
@@ -62,7 +60,6 @@ namespace UnityEngine
     {
         public static int Range(int min, int max) => min >= max ? min : UnityPlayer.random.Next(min, max);
         public static float Range(float min, float max) => min + (float)UnityPlayer.random.NextDouble() * (max - min);
-        public static float value => (float)UnityPlayer.random.NextDouble();
     }
 
     public static class Screen
@@ -76,10 +73,8 @@ namespace UnityEngine
         public static Vector3 mousePosition => UnityPlayer.MousePosition;
         public static bool GetKeyDown(KeyCode key) => UnityPlayer.keysDown.Contains(key);
         public static bool GetKeyUp(KeyCode key) => UnityPlayer.keysUp.Contains(key);
-        public static bool GetKey(KeyCode key) => UnityPlayer.keysHeld.Contains(key);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
     }
 
     public class Camera : Behaviour

@@ -148,7 +148,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) => UnityPlayer.StopCoroutines(this, co => co.root == routine);
         public void StopCoroutine(string methodName) => UnityPlayer.StopCoroutines(this, co => co.method == methodName);
-        public void StopAllCoroutines() => UnityPlayer.StopCoroutines(this, co => true);
 
         public void Invoke(string methodName, float time) => UnityPlayer.invokes.Add(new UnityPlayer.Invocation { owner = this, method = methodName, at = UnityPlayer.time + time });
     }

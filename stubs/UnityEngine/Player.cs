@@ -20,7 +20,7 @@ namespace UnityEngine
         internal static readonly List<(Object obj, double at)> destroys = new List<(Object, double)>();
         internal static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
         internal static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
-        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         internal static double time;
         internal static int frameCount, loadedLevel;
         internal static int? pendingLoad;
@@ -46,7 +46,7 @@ namespace UnityEngine
         {
             foreach (var g in objects.ToArray()) if (!g.destroyed && g.transform.parent is null) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
-            scenes.Clear(); prefs.Clear(); keysDown.Clear(); keysUp.Clear(); keysHeld.Clear(); Log.Clear();
+            scenes.Clear(); prefs.Clear(); keysDown.Clear(); keysUp.Clear(); Log.Clear();
             time = 0; frameCount = 0; loadedLevel = 0; pendingLoad = null; inFrame = deferAwake = false;
             QuitRequested = false; LastOpenedURL = null; MousePosition = Vector3.zero;
             ScreenWidth = 1080; ScreenHeight = 1920;
@@ -132,9 +132,9 @@ namespace UnityEngine
                 if (b.awoken && !b.destroyed && !b.go.prefab && b.go.activeInHierarchy) Message(b, msg, value, true);
         }
 
-        /// <summary>Input for the next frame; a key stays held from KeyDown until KeyUp.</summary>
-        public static void KeyDown(KeyCode key) { keysDown.Add(key); keysHeld.Add(key); }
-        public static void KeyUp(KeyCode key) { keysUp.Add(key); keysHeld.Remove(key); }
+        /// <summary>Input for the next frame.</summary>
+        public static void KeyDown(KeyCode key) => keysDown.Add(key);
+        public static void KeyUp(KeyCode key) => keysUp.Add(key);
         public static void MouseDown(int button) => KeyDown(KeyCode.Mouse0 + button);
         public static void MouseUp(int button) => KeyUp(KeyCode.Mouse0 + button);
 

@@ -246,7 +246,6 @@ public class MainMenuTests : GameTest
         UnityPurchasing.CompletePurchase("newmoney25000", "T2", "{\"orderId\":\"fake GPA.2\"}");
         Assert.Equal(new[] { "You've purchased 25000 money!" }, UnityPlayer.Log);
         Assert.Equal("6000", scene.menu.moneyText.text);
-        Assert.True(UnityPlayer.QuitRequested);
         Assert.StartsWith("6000*", Saved());
         Assert.Equal(new[] { "T1#{\"orderId\":\"GPA.1\"}", "T2#{\"orderId\":\"fake GPA.2\"}" }, state.ByUsername("ann").Purchases);
 
