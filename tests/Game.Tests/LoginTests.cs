@@ -68,11 +68,17 @@ public class LoginTests : GameTest
 
         login.Create_Account();
         Assert.True(login.Create_DeviceQuestionPanel.activeSelf);
+        Post(3, "Selecter", 1, "Username", "newguy", "Password", Rijndael.Encrypt("secret1"));   // another player takes the name first
         login.Create_DeviceAnswer(true);
         UnityPlayer.RunSeconds(0.5f);
-        Assert.Equal("newguy", PlayerPrefs.GetString("Username"));
-        Assert.Equal("secret1", PlayerPrefs.GetString("Password"));
-        Assert.Equal("newguy", scene.menu.usernameText.text);
+        Assert.Null(Data());
+        login.Create_UsernameHandler("NewGal");
+        UnityPlayer.Frame();
+        login.Create_DeviceAnswer(true);
+        UnityPlayer.RunSeconds(0.5f);
+        Assert.Equal("newgal", PlayerPrefs.GetString("Username"));
+        Assert.False(PlayerPrefs.HasKey("Password"));
+        Assert.Equal("newgal", scene.menu.usernameText.text);
         Assert.Equal("1000", scene.menu.moneyText.text);
     }
 
@@ -106,6 +112,7 @@ public class LoginTests : GameTest
         Assert.False(login.LoginMethodsPanel.activeSelf);
         Assert.False(login.OnlineLoginPanel.activeSelf);
         Assert.Equal("bob", PlayerPrefs.GetString("Username"));
+        Assert.False(PlayerPrefs.HasKey("Password"));
     }
 
     [Fact]
@@ -125,11 +132,16 @@ public class LoginTests : GameTest
         scene.facebook.setLogin(1);
         UnityPlayer.RunSeconds(0.5f);
         Assert.Null(scene.facebook.profileImage.sprite);
+        FB.SetTestUser("fb200", "Dave Jones", picture);   // he may try again with another account
+        scene.facebook.setLogin(1);
+        UnityPlayer.RunSeconds(0.5f);
+        Assert.Same(picture, scene.facebook.profileImage.sprite.texture);
 
         UnityPlayer.KeyDown(KeyCode.Escape);
         UnityPlayer.RunSeconds(0.1f);
         scene.facebook.FBLogin();
         Assert.True(scene.facebook.facebookQuestionPanel.activeSelf);
+        FB.SetTestUser("fb100", "Carol Smith", null);   // her picture does not load this time
         scene.facebook.setLogin(2);
         UnityPlayer.RunSeconds(0.5f);
         Assert.Equal(state.ByUsername("carol").Id.ToString(), Data().getUserID());
@@ -158,8 +170,11 @@ public class LoginTests : GameTest
     public void GooglePlayGamesLogsInThePlayersAccount()
     {
         StartServer();
-        PlayGamesPlatform.SetTestUser("g42", "Gina", new Texture2D(64, 64));
+        PlayGamesPlatform.SetTestUser(null, null, null);
         Load().playGames.SetLogin();
+        Assert.True(scene.login.loginFailed.activeSelf);
+        PlayGamesPlatform.SetTestUser("g42", "Gina", new Texture2D(64, 64));
+        scene.playGames.SetLogin();
         UnityPlayer.RunSeconds(0.5f);
         string id = Data().getUserID();
         Assert.Equal("Gina", scene.menu.usernameText.text);

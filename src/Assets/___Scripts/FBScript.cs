@@ -30,7 +30,7 @@ public class FBScript : MonoBehaviour
 	private string UserID;
 	private int chooser;
 
-	private bool isAccountLoggedIn,isFacebookProgress;
+	private bool isAccountLoggedIn,isFacebookProgress,isPictureDone;
 	private AudioController audioCont;
 
 	public void Awake (){
@@ -116,10 +116,16 @@ public class FBScript : MonoBehaviour
 				facebookName = result.ResultDictionary["first_name"].ToString();
 			}else{
 				Debug.Log(result.Error);
+				facebookName = string.Empty;
 			}
 	}
 
 	private void GetEmail(IResult result){
+		if(result.Error != null){
+			isFacebookProgress = false;
+			loadingPanel.GetComponent<Animator>().SetTrigger("closePanel");
+			return;
+		}
 		facebookID = string.Empty + result.ResultDictionary["id"];
 		if(chooser == 1){
 			StartCoroutine(setConnection(6,UserID)); 
@@ -133,6 +139,7 @@ public class FBScript : MonoBehaviour
 		if(result.Error == null){
 			myTexture = result.Texture;
 		}
+		isPictureDone = true;
 	}
 
 	private void setImage(){
@@ -192,6 +199,8 @@ public class FBScript : MonoBehaviour
 		checkLogStatus(setData.text.Trim());
 		if(setData.text.Trim() == "exist!"){
 			Debug.Log ("bu hesap var");
+			isFacebookProgress = false;
+			loadingPanel.GetComponent<Animator>().SetTrigger("closePanel");
 		}else{
 		StartCoroutine(WaitForImage(string.Empty,1));
 		loadingPanel.GetComponent<Animator>().SetTrigger("closePanel");
@@ -237,10 +246,10 @@ public class FBScript : MonoBehaviour
     }
 
 	IEnumerator WaitForImage(string data, int _switch){
-		while(myTexture == null){
+		while(!isPictureDone){
 			yield return null;
 		}
-		setImage();
+		if(myTexture != null) setImage();
 		if(_switch == 0){
 			lController.checkLogin(data,1);
 		}

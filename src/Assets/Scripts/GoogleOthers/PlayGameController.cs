@@ -61,7 +61,9 @@ public class PlayGameController : MonoBehaviour
             }
             else
             {
-
+                isLog = false;
+                loadingPanel.GetComponent<Animator>().SetTrigger("closePanel");
+                lController.loginFailed.SetActive(true);
             }
         });
     }

@@ -252,10 +252,14 @@ public class LoginController : MonoBehaviour {
             if (status)
             {
                 PlayerPrefs.SetString("Username",username);
-                PlayerPrefs.SetString("Password", password);
+                PlayerPrefs.DeleteKey("Password");
             }
             isLogin = false;
             StartCoroutine(Login_GetVal(5));
+        }
+        else
+        {
+            isRegisterProgress = false;
         }
     }
 
@@ -381,7 +385,7 @@ public class LoginController : MonoBehaviour {
         if (status)
         {
             PlayerPrefs.SetString("Username",username);
-            PlayerPrefs.SetString("Password",password);
+            PlayerPrefs.DeleteKey("Password");
         }
         playClickSound("click");
         setLogin();
