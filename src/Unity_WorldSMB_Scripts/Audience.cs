@@ -5,7 +5,7 @@ public class Audience : MonoBehaviour {
     Animator audAnim;
 
 	// Use this for initialization
-	void Start () {
+	void Awake () {
         audAnim = GetComponent<Animator>();
 	}
 

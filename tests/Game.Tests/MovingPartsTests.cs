@@ -30,9 +30,9 @@ public class MovingPartsTests : GameTest
         Make<EnergyLiquidController>("liquid").bloopList.Add(bloop.gameObject);
         LoadingRotater loading = Make<LoadingRotater>("loading");
         RectColor colour = Fill(Make<RectColor>("colour"));
-        Audience audience = Make<Audience>("audience");
-        audience.gameObject.AddComponent<Animator>();
-        Make<AnimatorDeneme>("audiences").audienceList = new[] { audience.gameObject };
+        AnimatorDeneme audiences = Make<AnimatorDeneme>("audiences");   // its Start may come before the audience's
+        Audience audience = Make<Animator>("audience").gameObject.AddComponent<Audience>();
+        audiences.audienceList = new[] { audience.gameObject };
 
         colour.startAnim();
         UnityPlayer.RunSeconds(1.9f);
