@@ -970,6 +970,12 @@ public class MainMenuController : MonoBehaviour
         int _amount = _chooser == 0 ? CalculateFillEnergy() : energyPrice;
         int _energyAmount = _chooser == 0 ? maxEnergyCounter - currentEnergyCounter : 1;
 
+        if (_amount > moneyCounter)
+        {
+            playSound("negativeClick");
+            return;
+        }
+
         SetEnergyBoughtStatus(_energyAmount, _amount);
     }
 
@@ -1172,7 +1178,7 @@ public class MainMenuController : MonoBehaviour
 
 
             carkRewardText.text = span.Hours.ToString("00") + ":" + span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
-            yield return new WaitForSeconds(1.3f);
+            yield return new WaitForSeconds(1f);
         }
     }
 
@@ -1228,7 +1234,7 @@ public class MainMenuController : MonoBehaviour
             bool isTimer = true;
             while (isTimer)
             {
-                yield return new WaitForSeconds(1.3f);
+                yield return new WaitForSeconds(1f);
                 _currentTime = _currentTime.AddSeconds(1);
 
                 System.TimeSpan span = _resetTime.Subtract(_currentTime);

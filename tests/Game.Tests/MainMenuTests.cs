@@ -99,22 +99,24 @@ public class MainMenuTests : GameTest
     [Fact]
     public void EnergyGrowsWithTimeAndIsBoughtAtItsShownPrice()
     {
-        LogIn("ann", a => { a.EnergyCur = 1; a.EnergyDate = ServerState.Date(state.Now.AddSeconds(-1790)); });
+        LogIn("ann", a => { a.Money = 250; a.EnergyCur = 1; a.EnergyDate = ServerState.Date(state.Now.AddSeconds(-1790)); });
         Assert.Equal("2/5", scene.menu.energyText.text);
 
         scene.menu.startButton("0:0:0:3");
         Assert.True(scene.menu.energyPanel.activeSelf);
+        scene.menu.BuyEnergy(0);   // 300 for three: more than there is
+        Assert.Equal(("2/5", "250"), (scene.menu.energyText.text, scene.menu.moneyText.text));
         UnityPlayer.RunSeconds(10);
         Assert.Equal("3/5", scene.menu.energyText.text);
 
         Assert.Equal("100", scene.menu.energyPanelPriceText.text);
         scene.menu.BuyEnergy(1);
-        Assert.Equal(("4/5", "900"), (scene.menu.energyText.text, scene.menu.moneyText.text));
+        Assert.Equal(("4/5", "150"), (scene.menu.energyText.text, scene.menu.moneyText.text));
         Assert.Equal("100", scene.menu.energyPanelFillEnergyText.text);
         scene.menu.BuyEnergy(0);
-        Assert.Equal(("5/5", "800"), (scene.menu.energyText.text, scene.menu.moneyText.text));
+        Assert.Equal(("5/5", "50"), (scene.menu.energyText.text, scene.menu.moneyText.text));
         string saved = Saved();
-        Assert.StartsWith("800*", saved);
+        Assert.StartsWith("50*", saved);
         Assert.Contains("*5:5*0*", saved);
     }
 
@@ -205,6 +207,8 @@ public class MainMenuTests : GameTest
         UnityPlayer.RunSeconds(1.5f);
         Assert.False(scene.menu.carkRewardButton.interactable);
         Assert.StartsWith("07:59:5", scene.menu.carkRewardText.text);
+        UnityPlayer.RunSeconds(60);
+        Assert.StartsWith("07:58:5", scene.menu.carkRewardText.text);
     }
 
     [Fact]
@@ -215,6 +219,7 @@ public class MainMenuTests : GameTest
 
         ads.showVideoAds();
         Assert.Equal("1150", scene.menu.moneyText.text);
+        state.ClockOffset = TimeSpan.FromHours(1);   // the timer starts from the server's time of the first energy video
         for (int i = 0; i < 5; i++)
             ads.ShowVideoAdsToEnergy();
         UnityPlayer.RunSeconds(1.1f);
@@ -229,6 +234,9 @@ public class MainMenuTests : GameTest
         Assert.False(ads.endGameWatchButton.gameObject.activeSelf);
         ads.CheckGameCount();
         Assert.True(ads.endGameWatchButton.gameObject.activeSelf);
+        UnityPlayer.LoadScene(0);
+        UnityPlayer.RunSeconds(1.1f);
+        Assert.StartsWith("07:59:5", scene.rewardAds.energyTimerText.text);
     }
 
     [Fact]

@@ -65,9 +65,13 @@ public class RewardAds : MonoBehaviour
 
     public void OnDestroy()
     {
+        rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
         rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+        rewardBasedVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
+        rewardBasedVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
         rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
         rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+        rewardBasedVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
     }
 
     public void CheckGameCount()
@@ -128,6 +132,7 @@ public class RewardAds : MonoBehaviour
         print("HandleRewardBasedVideoClosed event received");
         RequestRewardBasedVideo();
         isWatchClicked = false;
+        isEnergy = false;
     }
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
@@ -141,8 +146,6 @@ public class RewardAds : MonoBehaviour
             if (EnergyCounter == 1)
             {
                 StartCoroutine(getSystemTime(false));
-                energyTime = systemTime2;
-                timeCounter2 = StartCoroutine(CalculateEnergyDate(systemTime2, energyTime));
             }
         }
         else
@@ -299,10 +302,11 @@ public class RewardAds : MonoBehaviour
         WWW getData = new WWW(getDataURL, form);
         yield return getData;
         systemTime2 = DateTime.Parse(getData.text.Trim());
-        if (isStart == true)
+        if (isStart == false)
         {
-            timeCounter2 = StartCoroutine(CalculateEnergyDate(systemTime2, energyTime));
+            energyTime = systemTime2;
         }
+        timeCounter2 = StartCoroutine(CalculateEnergyDate(systemTime2, energyTime));
         
     }
 }
