@@ -210,7 +210,7 @@ public class AllData : MonoBehaviour
         {
             if (Application.loadedLevel == 1)
             {
-                ballHelper += ballHelper / 4;
+                return ballHelper + ballHelper / 4;
             }
         }
        

@@ -4,7 +4,7 @@ using System.Collections;
 public class BackgroundCounter : MonoBehaviour 
 {
     private int counterValue = 0, focusCounter = 0, pauseCounter = 0;
-    private System.DateTime lastMinimize;
+    private System.DateTime lastMinimize = System.DateTime.Now;
     private double minimizedSeconds;
 
     private GameController controller;

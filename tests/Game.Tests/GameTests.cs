@@ -86,13 +86,15 @@ public class GameTests : GameTest
     [Fact]
     public void SinglePlayerGamesOfTheThreeModesAreSaved()
     {
-        StartServer();
+        GameServer.ServerState state = StartServer();
         MainMenuScene scene = null;
         UnityPlayer.RegisterScene(0, () => scene = new MainMenuScene().Build());
         UnityPlayer.RegisterScene(1, BuildGame);
         UnityPlayer.LoadScene(0);
         UnityPlayer.Frame();
-        scene.LogIn("shooter");
+        Post(3, "Selecter", 1, "Username", "shooter", "Password", Rijndael.Encrypt("secret1"));
+        state.ByUsername("shooter").Balls = "1:0:0:0:2:0:";   // the captain ball applied
+        AllData data = scene.LogIn("shooter");
         scene.menu.startButton("0:5000:1000:1");
         Assert.True(scene.menu.goldShopPanel.activeSelf);
 
@@ -113,6 +115,7 @@ public class GameTests : GameTest
             Assert.Equal(ends[m], EndTexts());
             if (m == 0)
             {
+                Assert.Equal(1.05f * 1.25f, data.getBallHelper(), 3);   // a quarter more than the stats give, however many balls
                 ui.RestartGame();
                 Assert.Equal(new[] { 1, 50 }, GameObject.FindGameObjectWithTag("AllData").GetComponent<AllData>().getGameData()[1..3]);   // the replay goes on from the saved level
                 UnityPlayer.RunSeconds(5.5f);
@@ -162,6 +165,7 @@ public class GameTests : GameTest
     {
         UnityPlayer.RegisterScene(3, BuildGame);
         UnityPlayer.LoadScene(3);
+        UnityPlayer.Focus(true);   // focus at the start, with no time in the background before it
         UnityPlayer.RunSeconds(7);
         Assert.Equal("01:28", game.timeText.text);
 
