@@ -278,10 +278,12 @@ public class NotificationTests : GameTest
         Post(1, "Selecter", 88, "UserID", bob, "OtherUserID", alice, "EntryPrice", 300);
         string lobby = Notes(alice).Split('*')[0].Split(':')[1];
         Post(1, "Selecter", 88, "UserID", hal, "OtherUserID", alice, "EntryPrice", 80);
+        state.Notify(state.Acc(alice), "6:" + gus + ":" + dogs);   // an application to a league that is not hers: not listed
         Tap(n.OpenNotificationPanel);
         View(0);
         Tap(n.matchPanelDeclineButton.onClick.Invoke);
         Assert.StartsWith("2:alice*", Notes(hal));
+        Assert.Equal(new[] { false, true }, Rows(n.messagesPanel).Where(r => r.name == "kind0(Clone)").Select(r => r.gameObject.activeSelf));
 
         string[] answers = { "league is full!", "you joined to league!", "you already in an other league!" };
         for (int i = 0; i < 3; i++)
@@ -317,7 +319,17 @@ public class NotificationTests : GameTest
         Assert.StartsWith("10:alice*", Notes(dan));
         Assert.StartsWith("9:alice*", Notes(eve));
 
+        // hal's new request, declined on alice's other device after this list was made: accepting it pays nothing
+        Post(1, "Selecter", 88, "UserID", hal, "OtherUserID", alice, "EntryPrice", 80);
+        Tap(() => n.NotificationFunction(1));
+        Tap(() => n.NotificationFunction(0));
+        string halLobby = Notes(alice).Split('*')[0].Split(':')[1];
+        Post(7, "Selecter", 4, "UserID", alice, "OldVal", "0:" + halLobby, "ValID", halLobby);
         View(0);
+        Tap(n.matchPanelAcceptButton.onClick.Invoke);
+        Assert.Equal((0, "1000", false), (Application.loadedLevel, scene.menu.moneyText.text, n.loadingPanel.activeSelf));
+        n.CloseMatchRequestPanel();
+        View(0, 1);
         Tap(n.matchPanelAcceptButton.onClick.Invoke);
         AssertMatchStarted(lobby, "Player2", "bob", 700);
     }

@@ -96,6 +96,7 @@ public class NotificationController : MonoBehaviour
 	string UserID;
 	string otherUserID;
 	string requestData;
+	int[] childPlaces;
 	string dataKey;
 	string thisPlayerTitle;
 	string otherPlayerTitle;
@@ -144,6 +145,7 @@ public class NotificationController : MonoBehaviour
 
 		requestData = data;
 		string[] getData = data.Split('*');
+		childPlaces = new int[getData.Length];
 		RectTransform MessageContainer = messagesPanel.GetComponent<RectTransform>();
 
 		for (int i = 0; i < getData.Length - 1; i++)
@@ -152,6 +154,7 @@ public class NotificationController : MonoBehaviour
 			GameObject audioObj = null;
 
 			int placeVal = i;
+			childPlaces[i] = messagesPanel.transform.childCount;
 			
 			switch (int.Parse(innerArray[0]))
 			{
@@ -854,13 +857,13 @@ public class NotificationController : MonoBehaviour
 			case 0:
 				string[] defaultData = requestData.Split('*');
 				matchCor = StartCoroutine(AcceptRequest(5, id, defaultData[place]));
-				messagesPanel.transform.GetChild(place).gameObject.SetActive(false);
+				messagesPanel.transform.GetChild(childPlaces[place]).gameObject.SetActive(false);
                 loadingPanel.SetActive(true);
 				break;
 			case 1:
 				string[] leagueData = requestData.Split('*');
 				leagueCor = StartCoroutine(AcceptLeagueRequest(12, id, dataObj.getLeagueID(), otherUserID, leagueData[place]));
-				messagesPanel.transform.GetChild(place).gameObject.SetActive(false);
+				messagesPanel.transform.GetChild(childPlaces[place]).gameObject.SetActive(false);
 				leagueRequestPanel.SetActive(false);
 				isTriggered = false;
 				isViewed = false;
@@ -868,7 +871,7 @@ public class NotificationController : MonoBehaviour
 			case 2:
 				string[] playerData = requestData.Split('*');
 				leagueCor = StartCoroutine(AcceptLeagueRequest(122, dataObj.getLeagueID(), "0", id, playerData[place]));
-				messagesPanel.transform.GetChild(place).gameObject.SetActive(false);
+				messagesPanel.transform.GetChild(childPlaces[place]).gameObject.SetActive(false);
 				playerRequestPanel.SetActive(false);
 				isTriggered = false;
 				isViewed = false;
@@ -876,7 +879,7 @@ public class NotificationController : MonoBehaviour
 			case 3:
 				string[] leagueMatchData = requestData.Split('*');
 				leagueCor = StartCoroutine(AcceptLeagueMatchRequest(15, dataObj.getLeagueID(), id, leagueMatchData[place], otherUserID));
-				messagesPanel.transform.GetChild(place).gameObject.SetActive(false);
+				messagesPanel.transform.GetChild(childPlaces[place]).gameObject.SetActive(false);
 				leagueRequestPanel.SetActive(false);
                 isTriggered = false;
 				isViewed = false;
@@ -963,7 +966,7 @@ public class NotificationController : MonoBehaviour
 			case 0:
 				string[] defaultData = requestData.Split('*');
 				matchCor = StartCoroutine(DeclineRequest(4, id, defaultData[place]));
-				messagesPanel.transform.GetChild(place).gameObject.SetActive(false);
+				messagesPanel.transform.GetChild(childPlaces[place]).gameObject.SetActive(false);
 				matchRequestPanel.SetActive(false);
 				isTriggered = false;
 				isViewed = false;
@@ -971,7 +974,7 @@ public class NotificationController : MonoBehaviour
 			case 1:
 				string[] leagueData = requestData.Split('*');
 				leagueCor = StartCoroutine(DeclineLeagueRequest(11, id, otherUserID, leagueData[place], 0));
-				messagesPanel.transform.GetChild(place).gameObject.SetActive(false);
+				messagesPanel.transform.GetChild(childPlaces[place]).gameObject.SetActive(false);
 				leagueRequestPanel.SetActive(false);
 				isTriggered = false;
 				isViewed = false;
@@ -979,7 +982,7 @@ public class NotificationController : MonoBehaviour
 			case 2:
 				string[] playerData = requestData.Split('*');
 				leagueCor = StartCoroutine(DeclineLeagueRequest(11, dataObj.getLeagueID(), id, playerData[place], 0));
-				messagesPanel.transform.GetChild(place).gameObject.SetActive(false);
+				messagesPanel.transform.GetChild(childPlaces[place]).gameObject.SetActive(false);
 				playerRequestPanel.SetActive(false);
 				isTriggered = false;
 				isViewed = false;
@@ -987,7 +990,7 @@ public class NotificationController : MonoBehaviour
 			case 3:
 				string[] leagueMatch = requestData.Split('*');
 				leagueCor = StartCoroutine(DeclineLeagueRequest(11, dataObj.getLeagueID(), otherUserID, leagueMatch[place], 1));
-				messagesPanel.transform.GetChild(place).gameObject.SetActive(false);
+				messagesPanel.transform.GetChild(childPlaces[place]).gameObject.SetActive(false);
 				leagueRequestPanel.SetActive(false);
 				isTriggered = false;
 				isViewed = false;
@@ -1172,6 +1175,12 @@ public class NotificationController : MonoBehaviour
 		Form.AddField("Token", TokenGenerator.token);
 		UnityWebRequest setData = UnityWebRequest.Post(SetNotificationURL, Form);
 		yield return setData.SendWebRequest();
+
+		if (setData.downloadHandler.text.Trim() != "done!")
+		{
+			loadingPanel.SetActive(false);
+			yield break;
+		}
 
 		mController.setMoneyAmount((int.Parse(MoneyText.text) * -1), 0);
 
