@@ -156,14 +156,17 @@ public class TournamentTests : GameTest
         Assert.True(seats[13].GetComponent<TournamentAvatars>().loserObject.activeSelf);
         Assert.False(league.enterTournamentMatchButton.activeSelf);
 
-        // The next tournament: the leader enters its match.
+        // The next tournament: bob leaves the league, then the leader enters its match, against the seat he left.
         league.StartTournament();
         UnityPlayer.RunSeconds(0.2f);
         league.TournamentResults();
         UnityPlayer.RunSeconds(0.2f);
+        Post(8, "Selecter", 14, "LeagueID", lakers, "OtherUserID", ids["bob"], "Displayname", "bob", "Token", "bob");
+        league.OpenLeaguePanel();
+        UnityPlayer.RunSeconds(0.2f);
         league.StartTournamentMatch();
         UnityPlayer.RunSeconds(1.2f);
-        AssertMatchStarted("bob", 4);
+        AssertMatchStarted("-", 4);
     }
 
     [Fact]
@@ -213,6 +216,22 @@ public class TournamentTests : GameTest
         UnityPlayer.RunSeconds(0.2f);
         Assert.Equal("7", league.matchResultScoreText.text);
         Assert.Equal(new[] { "leader", "0", "bob", "7" }, new[] { 0, 1 }.SelectMany(i => new[] { 0, 2 }.Select(c => league.matchResultUsers[i].transform.GetChild(c).GetComponent<Text>().text)));
+
+        // They meet again. The leader's game elsewhere has entered his lobby: start here is refused and the loading panel
+        // goes. With the lobby open, the countdown reaching zero ends the match.
+        request();
+        state.ClockOffset = new TimeSpan(24, 56, 55);
+        league.LeagueMatches();
+        UnityPlayer.RunSeconds(0.2f);
+        LeagueMatches active = league.leagueMatchesContent.transform.GetChild(0).GetComponent<LeagueMatches>();
+        lobby = Post(8, "Selecter", 11, "LeagueID", lakers, "UserID", leaderID, "Token", TokenGenerator.token).Split('#')[12].Split('*')[0];
+        Post(1, "Selecter", 10, "Lobby", lobby, "SwitchVal", 1, "Token", TokenGenerator.token);
+        active.MatchFunction();
+        UnityPlayer.RunSeconds(0.2f);
+        Assert.False(league.leagueMatchesLoadingPanel.activeSelf);
+        state.ClockOffset = TimeSpan.FromHours(26);
+        UnityPlayer.RunSeconds(5.6f);
+        Assert.True(active == null);
 
         // The leagues meet again; the leader starts his match.
         request();

@@ -177,12 +177,12 @@ public class LeagueMatches : MonoBehaviour {
             }
 
 
-            if (_diff.TotalHours >= 12)//finished
+            if (_diff.TotalSeconds <= 0)//finished
             {
                 StartCoroutine(SetEndLeagueMatchLobby(10));
             }
 
-            yield return new WaitForSeconds(1.3f);
+            yield return new WaitForSeconds(1f);
         }
     }
     IEnumerator SetEndLeagueMatchLobby(int chooser)
@@ -217,6 +217,10 @@ public class LeagueMatches : MonoBehaviour {
         if (setData.text.Trim()== "done!")
         {
             nController.StartMatchFunc(matchArray[0], matchArray[1], league2ID, "Player1", "Player2", thisDisplayname, league2NameText.text, matchArray[3], 500, thisAvatar, league2Emblem.sprite, false, true);
+        }
+        else
+        {
+            loadingPanel.SetActive(false);
         }        
     }
 }

@@ -342,7 +342,7 @@ public class LobbyData : MonoBehaviour {
         WWW getData = new WWW(setStatsUrl, Form);
         yield return getData;
         checkLogStatus(getData.text.Trim());
-        if ((getData.error == null))
+        if (getData.text.Trim() != "logout")
         {
             uiController.setEndGame(user1_ID, user2_ID, u1Score, u2Score, price,thisPlayerPUP,otherPlayerPUP,gameKindID,thisPlayerTitle,isTournament,isLeagueMatch);
         }

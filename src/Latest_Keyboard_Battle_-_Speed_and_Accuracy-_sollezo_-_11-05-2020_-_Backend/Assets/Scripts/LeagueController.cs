@@ -1899,7 +1899,11 @@ public class LeagueController : MonoBehaviour
 		yield return setData;
 		if(setData.text.Trim() == "done!")
 		{
-			nController.StartMatchFunc(lobbyID,userID,otherUserID,thisPlayerTitle,otherPlayerTitle,thisPlayerDisplayname,otherPlayerDisplayname,meStats,moneyVal, thisPlayerAvatarImage.sprite,otherPlayerAvatarImage.sprite,true,false);
+			nController.StartMatchFunc(lobbyID,userID,otherUserID,thisPlayerTitle,otherPlayerTitle,thisPlayerDisplayname,otherPlayerDisplayname,meStats,moneyVal, thisPlayerAvatarImage.sprite,otherPlayerAvatarImage == null ? null : otherPlayerAvatarImage.sprite,true,false);
+		}
+		else
+		{
+			tournamentPanelLoadingPanel.SetActive(false);
 		}
 	}
 
