@@ -155,8 +155,10 @@ public class LoginTests : GameTest
     public void UnknownFacebookIdShowsTheErrorPanelAndMayTryAgain()
     {
         StartServer();
-        FB.SetTestUser("fb404", "Nobody", new Texture2D(64, 64));
+        FB.SetTestUser(null, null, null);   // the sign-in is cancelled: the player may try again
         Load().facebook.setLogin(2);
+        FB.SetTestUser("fb404", "Nobody", new Texture2D(64, 64));
+        scene.facebook.setLogin(2);
         UnityPlayer.RunSeconds(0.5f);
         Assert.True(scene.login.Login_FacebookErrorPanel.activeSelf);
         Assert.Null(Data());

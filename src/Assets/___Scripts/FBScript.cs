@@ -99,7 +99,10 @@ public class FBScript : MonoBehaviour
 	private void AuthCallBack(IResult result){
 		if (FB.IsLoggedIn) {
 			DealWithMenu(FB.IsLoggedIn);
-		} 
+		} else {
+			isFacebookProgress = false;
+			loadingPanel.GetComponent<Animator>().SetTrigger("closePanel");
+		}
 	}
 
 	private void DealWithMenu(bool isLoggedIn){
