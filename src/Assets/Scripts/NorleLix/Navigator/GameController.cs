@@ -2,9 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using NorleLix.Navigator;
 
-public class GameController : MonoBehaviour {
+public partial class GameController : MonoBehaviour {
 
 	AudioController audioCont;
 

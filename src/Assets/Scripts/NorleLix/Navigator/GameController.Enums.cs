@@ -1,5 +1,5 @@
-namespace NorleLix.Navigator
-{
+// The enums that GameController reads.
+public partial class GameController {
 	// Scene indexes of the games.
 	public enum GameMode
 	{
