@@ -732,7 +732,7 @@ public class MainMenuController : MonoBehaviour
         energyPrice = int.Parse(energyPriceVal);
 
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < ballCount; i++)
         {
             boughtBallA[i] = int.Parse(ballA[i]);
 

@@ -275,10 +275,10 @@ public partial class GameController : MonoBehaviour {
 			case 0:
 			aimValue = 15;
 			break;
-			case 1:
+			case (int)GameModes.FireShots:
 			aimValue = 3;
 			break;
-			case 2:
+			case (int)GameModes.PerfectShots:
 			aimValue = 5;
 			break;
 		}
@@ -324,7 +324,7 @@ public partial class GameController : MonoBehaviour {
 
 	int getBallStatus()
 	{
-		int ballStatus = -1;
+		int ballStatus = (int)BallStatus.Normal;
 		
 		if(minuteCounter > 0 && secondCounter <= 22 && secondCounter >= 2)
 		{
@@ -357,7 +357,7 @@ public partial class GameController : MonoBehaviour {
 
 		if(IndexList.Count == 0)
 		{
-			return -1;
+			return (int)BallStatus.Normal;
 		}
 
 		determinedIndex = IndexList[Random.Range(0, IndexList.Count)];
@@ -428,7 +428,7 @@ public partial class GameController : MonoBehaviour {
 			pointVal = (appliedBall == (int)InstantPowers.ScoreMultiplier) ? pointVal * 2 : pointVal;
 		}
 
-		if(ballVal != -1)
+		if(ballVal != (int)BallStatus.Normal)
 		{
 			PointsPUP[ballVal] += pointVal;
 		}
