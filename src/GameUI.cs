@@ -310,7 +310,7 @@ public class GameUI : MonoBehaviour
             dataObj.SetMaxEnergy(1);
         }
         expPercent = Mathf.Round(expPercent);
-        string EƒxpBarValues = "" + level + ":" + expPercent;
+        string expBarValues = "" + level + ":" + expPercent;
         isExpBarLerping = true;
         if (PlayerPrefs.GetFloat("SFXValue") != 0)
         {
@@ -366,7 +366,7 @@ public class GameUI : MonoBehaviour
         }
         else
         {
-            dataObj.setGameData(moneyAmount, EƒxpBarValues);
+            dataObj.setGameData(moneyAmount, expBarValues);
         }
         Invoke("ControlAds", 1.25f);
     }
@@ -410,10 +410,10 @@ public class GameUI : MonoBehaviour
         moneyText.text = "" + totalMoney;
         bonusText.text = "" + bonus;
         expPercent = Mathf.Round(expPercent);
-        string ƒxpBarValues = "" + level + ":" + expPercent;
+        string expBarValues = "" + level + ":" + expPercent;
         if (Application.loadedLevel != 3)
         {
-            dataObj.setGameData(moneyAmount, ƒxpBarValues);
+            dataObj.setGameData(moneyAmount, expBarValues);
         }
         offlineEndPanel.SetActive(true);
         playSound("whoosh");
@@ -422,9 +422,9 @@ public class GameUI : MonoBehaviour
     }
     public void SetMoneyFromRewards()
     {
-        string ƒxpBarValues = "" + level + ":" + expPercent;
+        string expBarValues = "" + level + ":" + expPercent;
         moneyAmount += totalMoney;
-        dataObj.setGameData(moneyAmount, ƒxpBarValues);
+        dataObj.setGameData(moneyAmount, expBarValues);
     }
     IEnumerator animTrigger()
     {

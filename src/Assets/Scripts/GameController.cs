@@ -457,11 +457,11 @@ public partial class GameController : MonoBehaviour {
 			}
 		}
 
-		GameObject[] mz = GameObject.FindGameObjectsWithTag("taraftar");
+		GameObject[] fans = GameObject.FindGameObjectsWithTag("taraftar");
 
-		for(int i = 0; i < mz.Length; i++)
+		for(int i = 0; i < fans.Length; i++)
 		{
-			mz[i].GetComponent<Taraftar>().Applause();
+			fans[i].GetComponent<Taraftar>().Applause();
 		}
 
 		scoreText.text = string.Empty + score;
@@ -561,10 +561,10 @@ public partial class GameController : MonoBehaviour {
 		{
 			if(minuteCounter > 0)
 			{
-				float secondVal_ = secondVal * -1;
+				float overrun = secondVal * -1;
 
 				minuteCounter--;
-				secondVal = 59.99f - secondVal_;
+				secondVal = 59.99f - overrun;
 			}
 			else
 			{

@@ -100,14 +100,14 @@ public class LeagueMatches : MonoBehaviour {
             systemCurrentTime = DateTime.Parse(gData[2]);
             finishTime = matchStartTime.AddHours(12);
 
-            TimeSpan timespan__ = systemCurrentTime.Subtract(matchStartTime);
+            TimeSpan elapsed = systemCurrentTime.Subtract(matchStartTime);
 
             if (matchData!="nope")
             {
-                string[] mD__ = matchData.Split('*');
-                string lobby__ = mD__[2];
+                string[] matchArray = matchData.Split('*');
+                string matchState = matchArray[2];
 
-                if (lobby__=="0")//active
+                if (matchState=="0")//active
                 {
                     startButton.SetActive(true);
                     infoText.gameObject.SetActive(false);
@@ -120,7 +120,7 @@ public class LeagueMatches : MonoBehaviour {
             }
             
 
-            if (timespan__.TotalHours >= 12)//finished
+            if (elapsed.TotalHours >= 12)//finished
             {
                 StartCoroutine(SetEndLeagueMatchLobby(10));  
                 return;

@@ -6,7 +6,7 @@ public class CloseBut : MonoBehaviour {
 	private GameObject whooshSound;
 	private GameObject clickSound;
 	private AudioController audioCont;
-	private GameObject go;
+	private GameObject panelToClose;
 
 	// Use this for initialization
 	public void Start () {
@@ -21,13 +21,13 @@ public class CloseBut : MonoBehaviour {
 		panelObj.GetComponent<Animator>().SetTrigger("closePanel");
 	}
 
-	public void getPanel(GameObject go2){
-		this.go = go2;
+	public void getPanel(GameObject panel){
+		this.panelToClose = panel;
 		Invoke("closePanel2", 0.7f);
 	}
 
 	private void closePanel2 (){
-		go.SetActive(false);
+		panelToClose.SetActive(false);
 	}
 
 	public void disablePanel () {

@@ -78,8 +78,8 @@ public class DailyRewardSystem : MonoBehaviour {
             isCheck = false;
             StartButton.SetActive(false);
             CenterWheel.GetComponent<Rigidbody2D>().AddTorque(-deger);
-            float StopSystem = Random.Range(1.1f, 3.1f);
-            Invoke("StopWhell", StopSystem);
+            float stopDelay = Random.Range(1.1f, 3.1f);
+            Invoke("StopWhell", stopDelay);
         }
     }
 

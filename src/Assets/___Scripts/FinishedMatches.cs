@@ -64,9 +64,9 @@ public class FinishedMatches : MonoBehaviour {
 		int _player1_Score = int.Parse(sData[1]);
 		int _player2_Score = int.Parse(sData[2]);
 		int _point = int.Parse(sData[3]);
-		string _player3_Displayname = sData[4];
-		string _player3_AvatarVal = sData[5];
-		string _player3_FBID = sData[6];
+		string _other_Displayname = sData[4];
+		string _other_AvatarVal = sData[5];
+		string _other_FBID = sData[6];
 		if(sData[7] == "0"){
 			normalMatchVS.SetActive(true);
 		}else{
@@ -77,8 +77,8 @@ public class FinishedMatches : MonoBehaviour {
 		if(sData[0] == "0"){
 			player2DisplaynameText.text = _me_Displayname;
 			player2Avatar.sprite = _me_Avatar;
-			player1DisplaynameText.text = _player3_Displayname;
-			setAvatar(_player3_AvatarVal,_player3_FBID,player1Avatar);
+			player1DisplaynameText.text = _other_Displayname;
+			setAvatar(_other_AvatarVal,_other_FBID,player1Avatar);
 			
 			if(_player2_Score > _player1_Score){
 				thisBG.sprite = winnerBackground;
@@ -89,8 +89,8 @@ public class FinishedMatches : MonoBehaviour {
 		}else{
 			player1DisplaynameText.text = _me_Displayname;
 			player1Avatar.sprite = _me_Avatar;
-			player2DisplaynameText.text = _player3_Displayname;
-			setAvatar(_player3_AvatarVal,_player3_FBID,player2Avatar);
+			player2DisplaynameText.text = _other_Displayname;
+			setAvatar(_other_AvatarVal,_other_FBID,player2Avatar);
 			
 			if(_player1_Score > _player2_Score){
 				thisBG.sprite = winnerBackground;

@@ -17,10 +17,10 @@ public class RewardAds : MonoBehaviour
     private string setDataURL,getDataURL;
     private int rewardCount;
     private string username;
-    private DateTime rewardTime,originTime,intervalTime,energyTime,systemTime2;
+    private DateTime rewardTime,originTime,intervalTime,energyTime,systemTime;
     private bool isMainMenu = true,isEnergyFull,isEnergy,isWatchClicked;
     public int EnergyCounter = 0;
-    private Coroutine timeCounter,timeCounter2;
+    private Coroutine timeCounter,energyTimeCounter;
     private MainMenuController mainController;
 
     private void Awake()
@@ -253,28 +253,28 @@ public class RewardAds : MonoBehaviour
 
     IEnumerator CalculateEnergyDate(DateTime curDate, DateTime lastDate)
     {
-        DateTime finalTime2;
+        DateTime finishTime;
         if (PlayerPrefs.HasKey("finishTime"))
         {
-            finalTime2 = DateTime.Parse(PlayerPrefs.GetString("finishTime"));
+            finishTime = DateTime.Parse(PlayerPrefs.GetString("finishTime"));
         }
         else
         {
-            finalTime2 = lastDate.AddHours(8);
-            PlayerPrefs.SetString("finishTime", finalTime2.ToString());
+            finishTime = lastDate.AddHours(8);
+            PlayerPrefs.SetString("finishTime", finishTime.ToString());
         }
         bool isTimer = true;
         while (isTimer)
         {
             curDate = curDate.AddSeconds(1);
-            TimeSpan span2 = finalTime2.Subtract(curDate);
-            if (span2.TotalSeconds <= 1)
+            TimeSpan span = finishTime.Subtract(curDate);
+            if (span.TotalSeconds <= 1)
             {
                 energyTimerText.gameObject.SetActive(false);
                 isTimer = false;
-                if (timeCounter2 != null)
+                if (energyTimeCounter != null)
                 {
-                    StopCoroutine(timeCounter2);
+                    StopCoroutine(energyTimeCounter);
                 }
                 PlayerPrefs.DeleteKey("finishTime");
                 PlayerPrefs.SetInt("EnergyCounter",0);
@@ -285,7 +285,7 @@ public class RewardAds : MonoBehaviour
             {
                 energyTimerText.gameObject.SetActive(true);
                 energyVideoButton.interactable = false;
-                energyTimerText.text = span2.Hours.ToString("00") + ":" + span2.Minutes.ToString("00") + ":" + span2.Seconds.ToString("00");
+                energyTimerText.text = span.Hours.ToString("00") + ":" + span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
             }
             else
             {
@@ -301,12 +301,12 @@ public class RewardAds : MonoBehaviour
         form.AddField("Selecter", 14);
         WWW getData = new WWW(getDataURL, form);
         yield return getData;
-        systemTime2 = DateTime.Parse(getData.text.Trim());
+        systemTime = DateTime.Parse(getData.text.Trim());
         if (isStart == false)
         {
-            energyTime = systemTime2;
+            energyTime = systemTime;
         }
-        timeCounter2 = StartCoroutine(CalculateEnergyDate(systemTime2, energyTime));
+        energyTimeCounter = StartCoroutine(CalculateEnergyDate(systemTime, energyTime));
         
     }
 }

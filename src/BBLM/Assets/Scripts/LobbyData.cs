@@ -50,28 +50,28 @@ public class LobbyData : MonoBehaviour {
             
             uiController.setTopUsernames(user1DisplayName, user2DisplayName);
 
-            int bt = 0;
+            int packVal = 0;
             switch (price / 2)
             {
                 case 0:
-                    bt = 3;
+                    packVal = 3;
                     PlayerPrefs.SetInt("bestfmball", 1);
                     break;
                 case 80:
-                    bt = 2;
+                    packVal = 2;
                     break;
                 case 300:
-                    bt = 1;
+                    packVal = 1;
                     break;
                 case 500:
-                    bt = 4;
+                    packVal = 4;
                     break;
                 case 1000:
-                    bt = 0;
+                    packVal = 0;
                     break;
             }
 
-            tController.setSceneDesign(bt);
+            tController.setSceneDesign(packVal);
         }else if(level == 0)
         {
             PlayerPrefs.SetInt("bestfmball", 0);
