@@ -1062,13 +1062,13 @@ public class MainMenuController : MonoBehaviour
 
 
     //Oyun açılmadan önce
-    private IEnumerator startGame(int chooser,int entryPrice,int topPrice, int energyPrice)
+    private IEnumerator startGame(int chooser,int entryPrice,int topPrice, int neededEnergyPrice)
     {
         yield return new WaitForSeconds(1.4f);
 
         setMoneyAmount(-entryPrice, 0);
 
-        DecreaseEnergy(energyPrice);
+        DecreaseEnergy(neededEnergyPrice);
 
         dataObj.setSingleData(chooser, topPrice);
 

@@ -384,7 +384,7 @@ public class LeagueController : MonoBehaviour
 		string[] innerData = data.Split('/');
 		leagueProfileRequiredLevelText.text = innerData[0];
 		leagueProfileScoreText.text = innerData[3];
-		int profileLeagueScore = int.Parse(innerData[2]);
+		int profileMemberCount = int.Parse(innerData[2]);
 		string[] _playerArray = innerData[1].Split('*');
 		SetLeaguePlayersData(_playerArray, false, leagueProfileLeagueUsers, leagueProfilePUPTexts, searchedLeaguePanelPlayersContent);
 		if (!isSearchedFromMatches)
@@ -414,7 +414,7 @@ public class LeagueController : MonoBehaviour
 					searchedLeagueApplyButton.GetComponent<Button>().interactable = false;
 				}
 			}
-			if (profileLeagueScore >= 8)
+			if (profileMemberCount >= 8)
 			{
 				searchedLeagueApplyButton.GetComponent<Button>().interactable = false;
 			}
@@ -468,7 +468,7 @@ public class LeagueController : MonoBehaviour
 		}
 	}
 
-	void setTournamentPanel(string[] _array)
+	void setTournamentPanel(string[] tournamentData)
 	{
 		for (int i = 0; i < tournamentAvatars.Length; i++)
 		{
@@ -476,7 +476,7 @@ public class LeagueController : MonoBehaviour
 		}
 		for (int i = 0; i < 7; i++)
 		{
-			string[] innerArray = _array[i + 3].Split('*');
+			string[] innerArray = tournamentData[i + 3].Split('*');
 			if (i < 4)
 			{
 				for (int j = 0; j < 2; j++)
@@ -537,19 +537,19 @@ public class LeagueController : MonoBehaviour
 				}
 			}
 		}
-		if (_array[10] != "0")
+		if (tournamentData[10] != "0")
 		{
-			int myIndis = Array.IndexOf(thisLeaguePlayerIDs, _array[10]);
+			int myIndis = Array.IndexOf(thisLeaguePlayerIDs, tournamentData[10]);
 			int finalPlayerIndis = 0;
-			string[] finalPlayerIDs = _array[9].Split('*');
-			if (finalPlayerIDs[0] == _array[10])
+			string[] finalPlayerIDs = tournamentData[9].Split('*');
+			if (finalPlayerIDs[0] == tournamentData[10])
 			{
 				tournamentAvatars[12].GetComponent<TournamentAvatars>().SetColors();
 				tournamentAvatars[12].GetComponent<TournamentAvatars>().SetFinalStatus(true);
 				tournamentAvatars[13].GetComponent<TournamentAvatars>().SetFinalStatus(false);
 				finalPlayerIndis = 12;
 			}
-			else if (finalPlayerIDs[1] == _array[10])
+			else if (finalPlayerIDs[1] == tournamentData[10])
 			{
 				tournamentAvatars[12].GetComponent<TournamentAvatars>().SetFinalStatus(false);
 				tournamentAvatars[13].GetComponent<TournamentAvatars>().SetFinalStatus(true);
@@ -575,8 +575,8 @@ public class LeagueController : MonoBehaviour
 				tournamentAvatars[finalPlayerIndis].GetComponent<TournamentAvatars>().SetStatus(defaultAvatarImage.sprite, Localization.GetEquivalent("old member"));
 			}
 		}
-		string[] tournamentEnterData = _array[12].Split('/');
-		if (!isTournamentTourEnd && _array[12] != "nope")
+		string[] tournamentEnterData = tournamentData[12].Split('/');
+		if (!isTournamentTourEnd && tournamentData[12] != "nope")
 		{
 			if (userID == tournamentEnterData[1])
 			{

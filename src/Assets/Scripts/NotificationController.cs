@@ -146,12 +146,12 @@ public class NotificationController : MonoBehaviour
 		requestData = data;
 		string[] getData = data.Split('*');
 		childPlaces = new int[getData.Length];
-		RectTransform MessageContainer = messagesPanel.GetComponent<RectTransform>();
+		RectTransform messageContainer = messagesPanel.GetComponent<RectTransform>();
 
 		for (int i = 0; i < getData.Length - 1; i++)
 		{
 			string[] innerArray = getData[i].Split(':');
-			GameObject audioObj = null;
+			GameObject notificationObj = null;
 
 			int placeVal = i;
 			childPlaces[i] = messagesPanel.transform.childCount;
@@ -159,61 +159,61 @@ public class NotificationController : MonoBehaviour
 			switch (int.Parse(innerArray[0]))
 			{
 				case 0:
-					audioObj = Instantiate(notificationPrefabs[0]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(0, innerArray[1], placeVal));
+					notificationObj = Instantiate(notificationPrefabs[0]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(0, innerArray[1], placeVal));
 					break;
 				case 1:
-					audioObj = Instantiate(notificationPrefabs[1]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(1, innerArray[1], placeVal));
+					notificationObj = Instantiate(notificationPrefabs[1]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(1, innerArray[1], placeVal));
 					break;
 				case 2:
-					audioObj = Instantiate(notificationPrefabs[2]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("denied match request");
+					notificationObj = Instantiate(notificationPrefabs[2]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("denied match request");
 					break;
 				case 3: 
-					audioObj = Instantiate(notificationPrefabs[3]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("accepted match request");
+					notificationObj = Instantiate(notificationPrefabs[3]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("accepted match request");
 					break;
 				case 4:
-					audioObj = Instantiate(notificationPrefabs[4]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("denied league request");
+					notificationObj = Instantiate(notificationPrefabs[4]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("denied league request");
 					break;
 				case 5:
-					audioObj = Instantiate(notificationPrefabs[5]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("accepted league request");
+					notificationObj = Instantiate(notificationPrefabs[5]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("accepted league request");
 					break;
 				case 6:
 					if(dataObj.getLeagueID() == "0" || dataObj.getLeagueID() != innerArray[2])
 						continue;
-					audioObj = Instantiate(notificationPrefabs[6]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(2, innerArray[1], placeVal));
+					notificationObj = Instantiate(notificationPrefabs[6]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(2, innerArray[1], placeVal));
 					break;
 				case 7:
-					audioObj = Instantiate(notificationPrefabs[7]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
+					notificationObj = Instantiate(notificationPrefabs[7]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
 					string tempVal = string.Empty;
 					if(innerArray[1] == "0")
                     {
@@ -231,78 +231,78 @@ public class NotificationController : MonoBehaviour
                     {
 						tempVal = Localization.GetEquivalent("tournament is over!");
                     }
-					audioObj.transform.GetChild(1).GetComponent<Text>().text = tempVal;
+					notificationObj.transform.GetChild(1).GetComponent<Text>().text = tempVal;
 					break;
 				case 8:
-					audioObj = Instantiate(notificationPrefabs[8]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(3, innerArray[1], placeVal));
+					notificationObj = Instantiate(notificationPrefabs[8]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(3, innerArray[1], placeVal));
 					break;
 				case 9: 
-					audioObj = Instantiate(notificationPrefabs[4]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("denied league match request");
+					notificationObj = Instantiate(notificationPrefabs[4]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("denied league match request");
 					break;
 				case 10:
-					audioObj = Instantiate(notificationPrefabs[5]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("accepted league match request");
+					notificationObj = Instantiate(notificationPrefabs[5]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[1] + " " + Localization.GetEquivalent("accepted league match request");
 					break;
 				case 11:
-					audioObj = Instantiate(notificationPrefabs[9]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Text>().text = Localization.GetEquivalent("league match has started!");
+					notificationObj = Instantiate(notificationPrefabs[9]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Text>().text = Localization.GetEquivalent("league match has started!");
 					break;
 				case 12:
-					audioObj = Instantiate(notificationPrefabs[10]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
+					notificationObj = Instantiate(notificationPrefabs[10]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
 					if (innerArray[1] == "0")
 					{
-						audioObj.transform.GetChild(0).GetComponent<Text>().text = "'" + innerArray[2] + "' " + Localization.GetEquivalent("has been disbanded!");
+						notificationObj.transform.GetChild(0).GetComponent<Text>().text = "'" + innerArray[2] + "' " + Localization.GetEquivalent("has been disbanded!");
 					}
 					else if(innerArray[1] == "1")
 					{
 						if(dataObj.getDisplayName() == innerArray[2])
                         {
-							audioObj.transform.GetChild(0).GetComponent<Text>().text = Localization.GetEquivalent("you left the league!");
+							notificationObj.transform.GetChild(0).GetComponent<Text>().text = Localization.GetEquivalent("you left the league!");
 						}
 						else
                         {
-							audioObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[2] + " " + Localization.GetEquivalent("has left the league!");
+							notificationObj.transform.GetChild(0).GetComponent<Text>().text = innerArray[2] + " " + Localization.GetEquivalent("has left the league!");
 						}
 					}
 					break;
 				case 20:
-					audioObj = Instantiate(notificationPrefabs[11]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(4, innerArray[1], placeVal));
+					notificationObj = Instantiate(notificationPrefabs[11]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(4, innerArray[1], placeVal));
 					break;
 				case 21:
-					audioObj = Instantiate(notificationPrefabs[12]);
-					audioObj.transform.SetParent(messagesPanel.transform);
-					audioObj.transform.localScale = Vector3.one;
-					audioObj.transform.localPosition = Vector3.zero;
-					audioObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(5, innerArray[1], placeVal));
+					notificationObj = Instantiate(notificationPrefabs[12]);
+					notificationObj.transform.SetParent(messagesPanel.transform);
+					notificationObj.transform.localScale = Vector3.one;
+					notificationObj.transform.localPosition = Vector3.zero;
+					notificationObj.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => ViewFunction(5, innerArray[1], placeVal));
 					break;
 			}
 
-			if(audioObj != null)
+			if(notificationObj != null)
 			{
-				MessageContainer.sizeDelta = new Vector2(MessageContainer.sizeDelta.x, MessageContainer.sizeDelta.y + 
-					audioObj.GetComponent<RectTransform>().sizeDelta.y + 10);
-				MessageContainer.localPosition = new Vector2(MessageContainer.localPosition.x, 0);
+				messageContainer.sizeDelta = new Vector2(messageContainer.sizeDelta.x, messageContainer.sizeDelta.y + 
+					notificationObj.GetComponent<RectTransform>().sizeDelta.y + 10);
+				messageContainer.localPosition = new Vector2(messageContainer.localPosition.x, 0);
 			}
 		}
 		loadingPanel.SetActive(false);
@@ -314,8 +314,8 @@ public class NotificationController : MonoBehaviour
 
 		dataKey = "PlayerData" + UserID;
 
-		string tempKey = PlayerPrefs.GetString(dataKey);
-		string[] tempData = tempKey.Split('*');
+		string savedData = PlayerPrefs.GetString(dataKey);
+		string[] tempData = savedData.Split('*');
 		string[] getData = data.Split('*');
 		int indexCount = 0;
 
@@ -388,19 +388,19 @@ public class NotificationController : MonoBehaviour
 		}
 
 		string[] getData = data.Split('/');
-		RectTransform MessageContainer = activeMatchesPanel.GetComponent<RectTransform>();
-		GameObject audioObj = null;
+		RectTransform activeMatchesContainer = activeMatchesPanel.GetComponent<RectTransform>();
+		GameObject matchObj = null;
 
 		for (int i = 0; i < getData.Length - 1; i++)
 		{
-			audioObj = Instantiate(activeMatchesObject);
-			audioObj.transform.SetParent(activeMatchesPanel.transform);
-			audioObj.transform.localScale = Vector3.one;
-			audioObj.transform.localPosition = Vector3.zero;
-			MessageContainer.sizeDelta = new Vector2(MessageContainer.sizeDelta.x, MessageContainer.sizeDelta.y + 
-				audioObj.GetComponent<RectTransform>().sizeDelta.y + 10);
-			MessageContainer.localPosition = new Vector2(MessageContainer.localPosition.x, 0);
-			audioObj.GetComponent<ActiveMatch>().SetData(getData[i], avatarSprite, Me_DisplaynameText.text, UserID, this, mController, loadingPanel);
+			matchObj = Instantiate(activeMatchesObject);
+			matchObj.transform.SetParent(activeMatchesPanel.transform);
+			matchObj.transform.localScale = Vector3.one;
+			matchObj.transform.localPosition = Vector3.zero;
+			activeMatchesContainer.sizeDelta = new Vector2(activeMatchesContainer.sizeDelta.x, activeMatchesContainer.sizeDelta.y + 
+				matchObj.GetComponent<RectTransform>().sizeDelta.y + 10);
+			activeMatchesContainer.localPosition = new Vector2(activeMatchesContainer.localPosition.x, 0);
+			matchObj.GetComponent<ActiveMatch>().SetData(getData[i], avatarSprite, Me_DisplaynameText.text, UserID, this, mController, loadingPanel);
 		}
 		loadingPanel.SetActive(false);
 	}
@@ -414,19 +414,19 @@ public class NotificationController : MonoBehaviour
 		}
 
 		string[] getData = data.Split('/');
-		RectTransform MessageContainer = finishedMatchesPanel.GetComponent<RectTransform>();
-		GameObject audioObj = null;
+		RectTransform finishedMatchesContainer = finishedMatchesPanel.GetComponent<RectTransform>();
+		GameObject matchObj = null;
 
 		for (int i = 0; i < getData.Length - 1; i++)
 		{
-			audioObj = Instantiate(finishedMatchesObject);
-			audioObj.transform.SetParent(finishedMatchesPanel.transform);
-			audioObj.transform.localScale = Vector3.one;
-			audioObj.transform.localPosition = Vector3.zero;
-			MessageContainer.sizeDelta = new Vector2(MessageContainer.sizeDelta.x, MessageContainer.sizeDelta.y +
-				audioObj.GetComponent<RectTransform>().sizeDelta.y + 10);
-			MessageContainer.localPosition = new Vector2(MessageContainer.localPosition.x, 0);
-			audioObj.GetComponent<FinishedMatches>().SetData(getData[i], avatarSprite, Me_DisplaynameText.text);
+			matchObj = Instantiate(finishedMatchesObject);
+			matchObj.transform.SetParent(finishedMatchesPanel.transform);
+			matchObj.transform.localScale = Vector3.one;
+			matchObj.transform.localPosition = Vector3.zero;
+			finishedMatchesContainer.sizeDelta = new Vector2(finishedMatchesContainer.sizeDelta.x, finishedMatchesContainer.sizeDelta.y +
+				matchObj.GetComponent<RectTransform>().sizeDelta.y + 10);
+			finishedMatchesContainer.localPosition = new Vector2(finishedMatchesContainer.localPosition.x, 0);
+			matchObj.GetComponent<FinishedMatches>().SetData(getData[i], avatarSprite, Me_DisplaynameText.text);
 		}
 		loadingPanel.SetActive(false);
 	}
@@ -466,9 +466,9 @@ public class NotificationController : MonoBehaviour
 			setAvatar(temp[2], temp[3], _leagueUsers[i].transform.GetChild(1).GetComponent<Image>());
 			SetLeaguePUPData(temp[4]);
 			_leagueUsers[i].SetActive(true);
-			RectTransform MessageContainer = leaguePlayersContent.GetComponent<RectTransform>();
-			MessageContainer.sizeDelta = new Vector2(MessageContainer.sizeDelta.x, MessageContainer.sizeDelta.y + 92);
-			MessageContainer.localPosition = new Vector2(MessageContainer.localPosition.x, 0);
+			RectTransform leaguePlayersContainer = leaguePlayersContent.GetComponent<RectTransform>();
+			leaguePlayersContainer.sizeDelta = new Vector2(leaguePlayersContainer.sizeDelta.x, leaguePlayersContainer.sizeDelta.y + 92);
+			leaguePlayersContainer.localPosition = new Vector2(leaguePlayersContainer.localPosition.x, 0);
 		}
 		for (int j = 0; j < 3; j++)
 		{
@@ -535,18 +535,18 @@ public class NotificationController : MonoBehaviour
 			}
 
 			string[] innerText = readData.Split('*');
-			RectTransform MessageContainer = updateTextContent.GetComponent<RectTransform>();
-			GameObject audioObj = null;
+			RectTransform textContainer = updateTextContent.GetComponent<RectTransform>();
+			GameObject textObj = null;
 			for (int i = 0; i < innerText.Length; i++)
 			{
-				audioObj = Instantiate(updateTextObject);
-				audioObj.transform.SetParent(updateTextContent.transform);
-				audioObj.transform.localScale = Vector3.one;
-				audioObj.transform.localPosition = Vector3.zero;
-				audioObj.GetComponent<Text>().text = innerText[i];
-				MessageContainer.sizeDelta = new Vector2(MessageContainer.sizeDelta.x, MessageContainer.sizeDelta.y + 
-					audioObj.GetComponent<RectTransform>().sizeDelta.y);
-				MessageContainer.localPosition = new Vector2(MessageContainer.localPosition.x, 0);
+				textObj = Instantiate(updateTextObject);
+				textObj.transform.SetParent(updateTextContent.transform);
+				textObj.transform.localScale = Vector3.one;
+				textObj.transform.localPosition = Vector3.zero;
+				textObj.GetComponent<Text>().text = innerText[i];
+				textContainer.sizeDelta = new Vector2(textContainer.sizeDelta.x, textContainer.sizeDelta.y + 
+					textObj.GetComponent<RectTransform>().sizeDelta.y);
+				textContainer.localPosition = new Vector2(textContainer.localPosition.x, 0);
 			}
 			updatesLoadingPanel.SetActive(false);
 		}
@@ -559,22 +559,22 @@ public class NotificationController : MonoBehaviour
 			return;
 		}
 
-		GameObject gameObject = null;
+		GameObject go = null;
 		switch (val)
 		{
 			case "click":
-				gameObject = clickSound;
+				go = clickSound;
 				break;
 			case "whoosh":
-				gameObject = whooshSound;
+				go = whooshSound;
 				break;
 			case "positiveClick":
-				gameObject = positiveSound;
+				go = positiveSound;
 				break;
 			default:
 				break;
 		}
-		GameObject audioObj = Instantiate(gameObject);
+		GameObject audioObj = Instantiate(go);
         audioObj.GetComponent<AudioSource>().volume = PlayerPrefs.GetFloat("SFXValue");
 		Destroy(audioObj, 2);
 	}
@@ -662,9 +662,9 @@ public class NotificationController : MonoBehaviour
 		{
 			leagueUsers[i].SetActive(false);
 		}
-		RectTransform MessageContainer = leaguePlayersContent.GetComponent<RectTransform>();
-		MessageContainer.sizeDelta = new Vector2(MessageContainer.sizeDelta.x, 114);
-		MessageContainer.localPosition = new Vector2(0, 0);
+		RectTransform leaguePlayersContainer = leaguePlayersContent.GetComponent<RectTransform>();
+		leaguePlayersContainer.sizeDelta = new Vector2(leaguePlayersContainer.sizeDelta.x, 114);
+		leaguePlayersContainer.localPosition = new Vector2(0, 0);
 	}
 
 	void MessagesFunction()

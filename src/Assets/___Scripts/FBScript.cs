@@ -22,7 +22,7 @@ public class FBScript : MonoBehaviour
 	private Sprite mySprite;
 	private AllData dataObj;
 	private byte[] myByte;
-	private string getUrl;
+	private string uploadURL;
 	private string getValURL, setValURL;
 	private string downloadImageUrl;
 	private string facebookID;
@@ -35,7 +35,7 @@ public class FBScript : MonoBehaviour
 
 	public void Awake (){
 		FB.Init(SetInit, OnHideUnity);
-		getUrl = URLData.GetURL (5);
+		uploadURL = URLData.GetURL (5);
 		getValURL = URLData.GetURL(4);
 		setValURL = URLData.GetURL(3);
 		downloadImageUrl = URLData.GetURL(6);
@@ -186,7 +186,7 @@ public class FBScript : MonoBehaviour
 		string filename = facebookID+".png";
 		Form.AddField ("deneme", data);
 		Form.AddBinaryData("file",myByte, filename, "image/png");
-		WWW setData = new WWW(getUrl, Form);
+		WWW setData = new WWW(uploadURL, Form);
 		yield return setData;
 	}
 

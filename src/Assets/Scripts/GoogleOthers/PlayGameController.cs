@@ -24,12 +24,12 @@ public class PlayGameController : MonoBehaviour
     private AudioController audioCont;
     private AllData dataObj;
     private byte[] myByte;
-    private string getURL,setValURL,downloadImageUrl;
+    private string uploadURL,setValURL,downloadImageUrl;
     private string GPGID, UserID, DisplayName;
     private bool isLog;
     public void Awake()
     {
-        getURL = URLData.GetURL(5);
+        uploadURL = URLData.GetURL(5);
         setValURL = URLData.GetURL(3);
         downloadImageUrl = URLData.GetURL(6);
     }
@@ -128,7 +128,7 @@ public class PlayGameController : MonoBehaviour
         Form.AddField("deneme", data);
         Form.AddBinaryData("file", myByte, filename, "image/png");
 
-        WWW setData = new WWW(getURL, Form);
+        WWW setData = new WWW(uploadURL, Form);
         yield return setData;
     }
 
