@@ -189,14 +189,12 @@ public class AllData : MonoBehaviour
     //getSingleModData
     public int[] getSingleData()
     {
-        int[] returnArray = { singleModChooser, singleModPrice };
-        return returnArray;
+        return new int[] { singleModChooser, singleModPrice };
     }
     //getGameData
     public int[] getGameData()
     {
-        int[] returnArray = { moneyAmount, expLevel, expPercent, singleModPrice };
-        return returnArray;
+        return new int[] { moneyAmount, expLevel, expPercent, singleModPrice };
     }
     //getBallValue
     public int getBallVal()

@@ -413,9 +413,7 @@ public class MainMenuController : MonoBehaviour
 
         playSound("positiveClick");
 
-        string boughtStr = statObjects[chooser].GetComponent<StatShop>().BoughtStatus();
-
-        statA[chooser] = boughtStr;
+        statA[chooser] = statObjects[chooser].GetComponent<StatShop>().BoughtStatus();
 
         setMoneyAmount(-statPrice, 0);
         setPriceColors();
@@ -532,8 +530,7 @@ public class MainMenuController : MonoBehaviour
     //Telefon bildiri ıslemı
     public void SetNotificationStatus(bool val)
     {
-        int val2 = val ? 1 : 0;
-        StartCoroutine(SetNotificationVal(11, val2));
+        StartCoroutine(SetNotificationVal(11, val ? 1 : 0));
     }
 
     public void setOrderSettings(string transactionID, string orderReceipt)
@@ -795,9 +792,7 @@ public class MainMenuController : MonoBehaviour
         energyPanelEnergyText.text = energyText.text;
         dataObj.SetEnergyData(currentEnergyCounter, maxEnergyCounter, _updateChooser,_leftSeconds);
 
-        bool _tryNeedCorStart = energyTimerCor == null ? true : false;
-
-        if (currentEnergyCounter < maxEnergyCounter && _tryNeedCorStart)
+        if (currentEnergyCounter < maxEnergyCounter && energyTimerCor == null)
         {
             systemCurrentTime = System.DateTime.Parse(System.DateTime.Now.ToString());
             energyTimerCor = StartCoroutine(SetEnergyTimer(System.DateTime.Now.ToString(), System.DateTime.Now.ToString()));
@@ -815,9 +810,7 @@ public class MainMenuController : MonoBehaviour
 
     public void DecreaseEnergy(int amount)
     {
-        bool checkEnergyStatus = CheckEnergyStatus(amount);
-
-        if (checkEnergyStatus)
+        if (CheckEnergyStatus(amount))
         {
             if (currentEnergyCounter < maxEnergyCounter)
                 SetEnergyAmount(amount * -1, 1,0);
@@ -830,8 +823,7 @@ public class MainMenuController : MonoBehaviour
 
     public bool CheckEnergyStatus(int _energyPrice)
     {
-        bool result = currentEnergyCounter >= _energyPrice ? true : false;
-        return result;
+        return currentEnergyCounter >= _energyPrice;
     }
 
 
@@ -1053,7 +1045,7 @@ public class MainMenuController : MonoBehaviour
                 break;
         }
 
-        GameObject obj = Instantiate(soundObj) as GameObject;
+        GameObject obj = Instantiate(soundObj);
 
         obj.GetComponent<AudioSource>().volume = PlayerPrefs.GetFloat("SFXValue");
 

@@ -497,7 +497,7 @@ public partial class GameController : MonoBehaviour {
 
 		this.GetComponent<CameraController>().firstRotation = transform.rotation;
 
-		GameObject ball = (GameObject)Instantiate(basketballPrefab, spawnPos[spawnDot], Quaternion.identity) as GameObject;
+		GameObject ball = Instantiate(basketballPrefab, spawnPos[spawnDot], Quaternion.identity);
 		ball.GetComponent<BallScript>().setFireStatus(isFireball);
 		ball.transform.Rotate(Vector3.left * 90f);
 		ball.GetComponent<BallScript>().spawnDot = spawnDot;

@@ -755,8 +755,7 @@ public class LeagueController : MonoBehaviour
 					int index = UnityEngine.Random.Range(0, listVal.Count);
 					int listIndis = listVal[index];
 					listVal.RemoveAt(index);
-					string appendVal = outerArray[listIndis];
-					leagueArranged += appendVal;
+					leagueArranged += outerArray[listIndis];
 					if (j != 1)
 					{
 						leagueArranged += "*";

@@ -69,7 +69,7 @@ public class ChatController : MonoBehaviour {
 				continue;
 			}
 				if(intString[0] == "0" && intVal < chatMessages.Length){
-					GameObject messageObj = Instantiate(guestText) as GameObject;
+					GameObject messageObj = Instantiate(guestText);
 					messageObj.transform.GetChild(0).GetComponent<Text>().text = chatMessages[intVal];
 					messageObj.transform.SetParent(messagesPanel.transform);
 					messageObj.transform.localScale = Vector3.one;
@@ -78,7 +78,7 @@ public class ChatController : MonoBehaviour {
 				
 				}
 				if(intString[0] == "1" && intVal < chatIcons.Length){
-					GameObject iconObj = Instantiate(guestIcon) as GameObject;
+					GameObject iconObj = Instantiate(guestIcon);
 					iconObj.transform.GetChild(0).GetComponent<Image>().sprite = chatIcons[intVal];
 					iconObj.transform.SetParent(messagesPanel.transform);
 					iconObj.transform.localScale = Vector3.one;
@@ -105,7 +105,7 @@ public class ChatController : MonoBehaviour {
 		string[] intString = val.Split(':');
 		int intVal = int.Parse(intString[1]);
 			if(intString[0] == "0"){
-					GameObject messageObj = Instantiate(homeText) as GameObject;
+					GameObject messageObj = Instantiate(homeText);
 					messageObj.transform.GetChild(0).GetComponent<Text>().text = chatMessages[intVal];
 					messageObj.transform.SetParent(messagesPanel.transform);
 					messageObj.transform.localScale = Vector3.one;
@@ -114,7 +114,7 @@ public class ChatController : MonoBehaviour {
 				
 				}
 				if(intString[0] == "1"){
-					GameObject iconObj = Instantiate(homeIcon) as GameObject;
+					GameObject iconObj = Instantiate(homeIcon);
 					iconObj.transform.GetChild(0).GetComponent<Image>().sprite = chatIcons[intVal];
 					iconObj.transform.SetParent(messagesPanel.transform);
 					iconObj.transform.localScale = Vector3.one;

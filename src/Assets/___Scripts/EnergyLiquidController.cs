@@ -10,7 +10,7 @@ public class EnergyLiquidController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		StartLiquidAnimation();;
+		StartLiquidAnimation();
 	}
 	
 	public void StartLiquidAnimation(){

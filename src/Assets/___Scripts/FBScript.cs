@@ -175,7 +175,7 @@ public class FBScript : MonoBehaviour
 				go = whooshSound;
 				break;
 		}
-		GameObject goTemp = Instantiate(go) as GameObject;
+		GameObject goTemp = Instantiate(go);
 		goTemp.GetComponent<AudioSource>().volume = PlayerPrefs.GetFloat("SFXValue");
 		Destroy(goTemp,2);
 	}

@@ -98,8 +98,7 @@ public class LobbyData : MonoBehaviour {
 
     public string[] getChatData()
     {
-        string[] myArray = { lobbyID.ToString(), thisPlayerTitle, otherPlayerTitle, user1_ID };
-        return myArray;
+        return new string[] { lobbyID.ToString(), thisPlayerTitle, otherPlayerTitle, user1_ID };
     }
 
     public void SetDisplayNames(string user1Name, string user2Name)
@@ -318,8 +317,7 @@ public class LobbyData : MonoBehaviour {
     IEnumerator setEnd(int chooser, string winnerID, string loserID)
     {
         WWWForm Form = new WWWForm();
-        int bestFMStatus = 0;
-        bestFMStatus=(price == 0) ? 1 : 0;
+        int bestFMStatus=(price == 0) ? 1 : 0;
         Form.AddField("Selecter", chooser);
         Form.AddField("Winner", winnerID);
         Form.AddField("Loser", loserID);
