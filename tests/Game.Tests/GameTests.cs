@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J6 (offline game), J17 (single-player game), J18 (background time).
+// The offline game, the single-player game, time in the background.
 public class GameTests : GameTest
 {
     GameController game;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J27 to J29: leagues (LeagueController in scene 0); the other players are the test posting as their games would.
+// Leagues (LeagueController in scene 0); the other players are the test posting as their games would.
 public class LeagueTests : GameTest
 {
     MainMenuScene scene;

@@ -4,7 +4,7 @@ using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
-// J1's server checks, J2 create account, J3 log in, J4 Facebook, J5 Google Play Games, J8 forced logout.
+// The server's checks at the start, create account, log in, Facebook, Google Play Games, forced logout.
 public class LoginTests : GameTest
 {
     readonly MainMenuScene scene = new MainMenuScene();

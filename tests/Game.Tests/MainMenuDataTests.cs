@@ -3,7 +3,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// J7: the main menu shows the logged-in account's data; its panels open from their buttons; Escape logs out.
+// The main menu shows the logged-in account's data; its panels open from their buttons; Escape logs out.
 public class MainMenuDataTests : GameTest
 {
     static bool Opened(GameObject panel)

@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// J9 to J16: the main menu's jobs, on scene 0 after a login, with the server stand-in answering.
+// The main menu's jobs, on scene 0 after a login, with the server stand-in answering.
 public class MainMenuTests : GameTest
 {
     MainMenuScene scene;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J33: the parts that move over frames.
+// The parts that move over frames.
 public class MovingPartsTests : GameTest
 {
     static T Make<T>(string name, Transform parent = null) where T : Component

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J24 (the listener and live-match invitations), J25 (messages and their answers), J26 (active and finished matches).
+// The listener and live-match invitations, messages and their answers, active and finished matches.
 public class NotificationTests : GameTest
 {
     ServerState state;

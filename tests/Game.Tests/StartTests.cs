@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J1 (the store check) and J34 (Turkish).
+// The store check, and the Turkish texts.
 public class StartTests : GameTest
 {
     [Fact]

@@ -6,14 +6,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J30 tournaments, J31 league matches, J32 challenges between members: the league panel of scene 0 and the
+// Tournaments, league matches, challenges between members: the league panel of scene 0 and the
 // start of the match in scene 2.
 public class TournamentTests : GameTest
 {
     readonly MainMenuScene scene = new MainMenuScene();
     ServerState state;
     LeagueController league;
-    GameUI game;
+    GameUI ui;
     GameObject[] stadiums;
     readonly Dictionary<string, string> ids = new Dictionary<string, string>();
     string leaderID, lakers;
@@ -61,7 +61,7 @@ public class TournamentTests : GameTest
             GameObject camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
-            game = Fill(camera.AddComponent<GameUI>());
+            ui = Fill(camera.AddComponent<GameUI>());
             stadiums = Rows("stadium", 5, 0, null);
             camera.AddComponent<TextureController>().sceneDesigns = stadiums;
             GameObject audio = new GameObject("AudioController");
@@ -122,8 +122,8 @@ public class TournamentTests : GameTest
     void AssertMatchStarted(string opponent, int stadium)
     {
         Assert.Equal(2, Application.loadedLevel);
-        Assert.Equal("leader", game.homeUsernameForTopPanel.text);
-        Assert.Equal(opponent, game.guestUsernameForTopPanel.text);
+        Assert.Equal("leader", ui.homeUsernameForTopPanel.text);
+        Assert.Equal(opponent, ui.guestUsernameForTopPanel.text);
         Assert.True(stadiums[stadium].activeSelf);
     }
 
