@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static double time;
         internal static int frameCount, loadedLevel;
         internal static int? pendingLoad;
-        internal static bool inFrame, deferAwake;
+        internal static bool deferAwake;
         internal static System.Random random = new System.Random();
 
         internal class Invocation { public MonoBehaviour owner; public string method; public double at; }
@@ -47,7 +47,7 @@ namespace UnityEngine
             foreach (var g in objects.ToArray()) if (!g.destroyed && g.transform.parent is null) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             scenes.Clear(); prefs.Clear(); keysDown.Clear(); keysUp.Clear(); Log.Clear();
-            time = 0; frameCount = 0; loadedLevel = 0; pendingLoad = null; inFrame = deferAwake = false;
+            time = 0; frameCount = 0; loadedLevel = 0; pendingLoad = null; deferAwake = false;
             QuitRequested = false; LastOpenedURL = null; MousePosition = Vector3.zero;
             ScreenWidth = 1080; ScreenHeight = 1920;
             Language = Application.LanguageOf(CultureInfo.CurrentUICulture);
@@ -84,7 +84,6 @@ namespace UnityEngine
         /// <summary>One frame: Start, Update, LateUpdate, coroutines, Invokes, Destroys due, then a pending scene load.</summary>
         public static void Frame()
         {
-            inFrame = true;
             frameCount++;
             time += DeltaTime;
             try
@@ -111,7 +110,6 @@ namespace UnityEngine
             }
             finally
             {
-                inFrame = false;
                 keysDown.Clear(); keysUp.Clear();
             }
             if (pendingLoad is int n) LoadScene(n);
